@@ -1,0 +1,68 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+using Microsoft.VisualBasic.CompilerServices;
+
+namespace ComponentOwl.BetterThumbnailBrowser.Samples.VB
+{
+    /// <summary>
+    /// Rating and Date live in sub-items 1 and 2, which assumes one sub-item precedes the two added
+    /// by the constructor.
+    /// </summary>
+    internal sealed class OverviewSampleThumbnailBrowserItem : BetterThumbnailBrowserItem
+    {
+		private readonly int m_customOrder;
+
+		public int CustomOrder
+		{
+			get
+			{
+				return this.m_customOrder;
+			}
+		}
+
+		public DateTime Date
+		{
+			get
+			{
+				return Conversions.ToDate(base.SubItems[2].Key);
+			}
+			set
+			{
+				base.SubItems[2].Key = value;
+			}
+		}
+
+		public int Rating
+		{
+			get
+			{
+				return Conversions.ToInteger(base.SubItems[1].Key);
+			}
+			set
+			{
+				base.SubItems[1].Key = value;
+			}
+		}
+
+		public OverviewSampleThumbnailBrowserItem(System.Drawing.Image image, string text, string filename, int customOrder, int rating, DateTime date)
+		{
+			this.m_customOrder = customOrder;
+			this.Tag = image;
+			this.Text = text;
+			BetterListViewSubItem[] betterListViewSubItem = new BetterListViewSubItem[] { new BetterListViewSubItem(), new BetterListViewSubItem() };
+			BetterListViewSubItem betterListViewSubItem1 = betterListViewSubItem[0];
+			IComparable key = rating;
+			betterListViewSubItem1.Key = key;
+			BetterListViewSubItem betterListViewSubItem2 = betterListViewSubItem[1];
+			key = date;
+			betterListViewSubItem2.Key = key;
+			base.SubItems.AddRange(betterListViewSubItem);
+			BetterListViewToolTipInfoCollection toolTips = base.ToolTips;
+			// The tooltip is built once here, so later Rating or Date setters leave it stale. Time
+			// uses the invariant long-time pattern.
+			BetterListViewToolTipInfo betterListViewToolTipInfo = new BetterListViewToolTipInfo(BetterListViewToolTipLocation.Bottom, string.Format("Title:  {0}{1}Rating:  {2} %{1}Time:  {3}", new object[] { filename, Environment.NewLine, rating, date.ToString("T", CultureInfo.InvariantCulture) }));
+			toolTips.Add(betterListViewToolTipInfo);
+		}
+	}
+}
