@@ -26,6 +26,12 @@ internal sealed class ServiceConfig {
         }
     }
 
+    public string Host {
+        get {
+            return new System.Uri(this.serverUrl).Host;
+        }
+    }
+
     public System.Net.NetworkCredential Credentials {
         get {
             return credentials;

@@ -39,5 +39,15 @@ namespace ComponentOwl.Activator.Properties
                 resourceCulture = value;
             }
         }
+        internal static string PortingAssistant2022TypeActivation { get { return " Activation"; } }
+        internal static string StatusNotActivated { get { return "Not activated"; } }
+        internal static string PortingAssistant2022TypeUnavailable { get { return "Licence check unavailable"; } }
+        internal static string PortingAssistant2022TypeInvalid { get { return "Licence invalid"; } }
+        internal static string UnknownComponent { get { return "Unknown edition"; } }
+        internal static string OpenBracket { get { return " ("; } }
+        internal static string RightBracket { get { return ") "; } }
+        internal static string KeyIsNotRequired { get { return "No key is required"; } }
+        internal static string KeyIs32BitOnly { get { return "32-bit only, no key"; } }
+        internal static string DomainLabel { get { return "Domain:"; } }
     }
 }
