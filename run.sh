@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # bash run.sh test            install what is missing, restore, build, run every test
 # bash run.sh activator       start the activation dialog with the licence-server stand-in
+# bash run.sh example DIR     start the example program on a folder of images
 set -euo pipefail
 cd "$(dirname "$0")"
 missing=()
@@ -15,7 +16,7 @@ build() { dotnet build "$1" -c Release -nologo -v q -clp:NoSummary; }
 out() { echo "$(dirname "$1")/bin/Release/net48/$2"; }
 case "${1:-test}" in
   test)
-    for project in Activator/Activator.csproj stubs/LicenseServer/LicenseServer.csproj tests/Tests.csproj; do build "$project"; done
+    for project in Activator/Activator.csproj Example/Example.csproj stubs/LicenseServer/LicenseServer.csproj tests/Tests.csproj; do build "$project"; done
     packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
     set +e
     xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" "$(out tests/Tests.csproj Tests.dll)" -noshadow | tee /tmp/xunit.out
@@ -30,4 +31,7 @@ case "${1:-test}" in
     mono "$(out stubs/LicenseServer/LicenseServer.csproj LicenseServer.exe)" & server=$!
     trap 'kill $server' EXIT
     mono "$(out Activator/Activator.csproj Activator.exe)";;
+  example)
+    build Example/Example.csproj
+    mono "$(out Example/Example.csproj Example.exe)" "${2:-.}";;
 esac

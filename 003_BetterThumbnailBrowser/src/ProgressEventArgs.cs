@@ -31,7 +31,7 @@ internal class ProgressEventArgs : EventArgs {
     public JobResult Destination {
         get { return destination; }
         set {
-            global::a.aw(value, ResourceStrings.a(22494));
+            global::a.aw(value, Strings.a(22494));
             destination = value;
         }
     }
@@ -60,6 +60,6 @@ internal class ProgressEventArgs : EventArgs {
         // Set to 1, not 0, so Percent reads 0 after a reset.
         TotalBytes = 1L;
         Name = string.Empty;
-        Destination = new JobResult(JobStatus.a);
+        Destination = new JobResult(JobStatus.None);
     }
 }

@@ -552,8 +552,8 @@ namespace ComponentOwl.BetterThumbnailBrowser{
             // The default provider list holds one image provider bound to this control.
             this.snapshot.Providers = new ReadOnlyCollection<LoadingProvider>(new LoadingProvider[] { new DefaultImageLoadingProvider(this) });
 
-            this.loader.LoadReport += this.LoaderLoadReportHandler;
-            this.loader.LoadCompleted += this.LoaderLoadCompletedHandler;
+            this.loader.ProgressChanged += this.LoaderLoadReportHandler;
+            this.loader.Completed += this.LoaderLoadCompletedHandler;
         }
         
         void Dispose(){
@@ -638,7 +638,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
             Exception exception;
             
             switch(eventArgs.Destination.Status){
-            case JobStatus.RanToCompletion:
+            case JobStatus.Completed:
                 reason = LoadingFinishReason.Succeeded;
                 exception = null;
                 break;
@@ -646,7 +646,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
                 reason = LoadingFinishReason.Failed;
                 exception = eventArgs.Destination.Exception;
                 break;
-            case JobStatus.Canceled:
+            case JobStatus.Cancelled:
                 reason = LoadingFinishReason.Cancelled;
                 exception = null;
                 break;
@@ -665,7 +665,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
                 return;
             }
 
-            ItemPassInfo report = (ItemPassInfo)eventArgs.Transfer.InitialState;
+            ItemPassInfo report = (ItemPassInfo)((LoadingSnapshot)eventArgs.Transfer).CurrentInfo;
             this.OnItemLoaded(new ItemLoadedEventArgs(report.Item, report.PassIndex, report.PassCount, report.ItemOrder, report.ItemCount)); 
         }
 
@@ -1060,7 +1060,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
                     
                     if(extensions.Length != 0){
                         for(int i = 0; i < extensions.Length; ++i){
-                            extensions[i] = extensions[i].ToUpperInvariant();
+                            extensions[i] = extensions[i].TrimStart('.').ToUpperInvariant();
                         }
                         
                         // BinarySearch below requires the extensions to be sorted with the same
@@ -1078,9 +1078,9 @@ namespace ComponentOwl.BetterThumbnailBrowser{
                         foreach(string filename in filenames){
                             string extension = global::System.IO.Path.GetExtension(filename);
 
-                            // Extensions in the list are compared as given, so an entry only
-                            // matches if it is written without the leading dot; GetExtension
-                            // returns ".jpg" and the dot is removed before the search.
+                            // Entries lose their leading dot above, so a list written with or
+                            // without dots matches; GetExtension returns ".jpg" and the dot is
+                            // removed before the search.
                             if(!string.IsNullOrEmpty(extension) && Array.BinarySearch(extensions, extension.Remove(0, 1).ToUpperInvariant()) >= 0){
                                 filteredFilenames.Add(filename);
                             }

@@ -14,7 +14,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		private bool restartOnExpand;
 		/// <summary>
-		/// Filled by LoadItem when synchronize is false and emptied by no shown code; every access
+		/// Filled by LoadItem when synchronize is false and emptied once LoadItems applies it; every access
 		/// is guarded by locking the list itself, since LoadItem runs on loader threads while
 		/// LoadItems may run on the UI thread.
 		/// </summary>
@@ -121,6 +121,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				else
 				{
 					LoadItemsSync(storedItems);
+					storedItems.Clear();
 				}
 			}
 		}

@@ -15,7 +15,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
-using ComponentOwl.BetterListView;
 using ComponentOwl.BetterThumbnailBrowser;
 
 #endregion
@@ -474,7 +473,7 @@ internal abstract class WorkerBase
   {
     // Throws when cancelling is disabled, before any stop signal is sent.
     if (!m_AllowCancel)
-      throw new JobException(ResourceStrings.GetString(31288));
+      throw new JobException(Strings.a(31288));
 
     // While this flag is set, Finish stores the result without raising Completed, so the Run that
     // ends during Stop does not report its own result; the cancelled result below is reported once
@@ -740,8 +739,8 @@ internal sealed class ThumbnailLoader : WorkerBase
 
   protected override void DoWork()
   {
-    if (State == null) throw new ArgumentNullException(ResourceStrings.GetString(31469));
-    if (State.Transfer == null) throw new ArgumentNullException(ResourceStrings.GetString(31483));
+    if (State == null) throw new ArgumentNullException(Strings.a(31469));
+    if (State.Transfer == null) throw new ArgumentNullException(Strings.a(31483));
 
     m_CurrentItem = null;
 
@@ -1153,7 +1152,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
         if (ThumbnailBrowser.InvokeRequired)
           ThumbnailBrowser.BeginInvoke(new LoadItemsDelegate(LoadItems));
         else
+        {
           LoadItemsSync(m_StoredItems);
+          m_StoredItems.Clear();
+        }
       }
     }
 
@@ -1203,6 +1205,96 @@ namespace ComponentOwl.BetterThumbnailBrowser
         m_Data = data;
       }
     }
+  }
+}
+#endregion
+#region loader plumbing
+
+/// <summary>
+/// How a worker's job ended. None is the initial state, before anything has set a result.
+/// </summary>
+internal enum JobStatus
+{
+  None,
+  Completed,
+  Cancelled,
+  Faulted
+}
+
+/// <summary>
+/// The result of a worker's job: a status, with a text or, when Faulted, the exception.
+/// </summary>
+internal sealed class JobResult
+{
+  private readonly JobStatus m_Status;
+  private readonly string m_Message;
+  private readonly Exception m_Exception;
+
+  public JobStatus Status
+  {
+    get
+    {
+      return m_Status;
+    }
+  }
+
+  public string Message
+  {
+    get
+    {
+      return m_Message;
+    }
+  }
+
+  public Exception Exception
+  {
+    get
+    {
+      return m_Exception;
+    }
+  }
+
+  public JobResult(JobStatus status)
+    : this(status, string.Empty)
+  {
+  }
+
+  public JobResult(JobStatus status, string message)
+  {
+    m_Status = status;
+    m_Message = message;
+  }
+
+  public JobResult(Exception exception)
+  {
+    if (exception == null) throw new ArgumentNullException("exception");
+
+    m_Status = JobStatus.Faulted;
+    m_Message = exception.Message;
+    m_Exception = exception;
+  }
+}
+
+/// <summary>
+/// What a job works on; the worker hands it over in ProgressEventArgs.Transfer.
+/// </summary>
+internal abstract class LoadContext
+{
+}
+
+internal delegate void LoaderCallback(object sender, ProgressEventArgs eventArgs);
+
+/// <summary>
+/// Asked by a synchronous job whether it should stop.
+/// </summary>
+internal delegate bool CancelCheckHandler();
+
+[Serializable]
+internal class JobException : Exception
+{
+  public JobException(string message)
+    : base(message)
+  {
   }
 }
 #endregion
