@@ -196,11 +196,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 int thickness = layout.ImageBorderThickness;
                 Rectangle border = Rectangle.Inflate(frame, layout.ImagePadding.Left, layout.ImagePadding.Top);
-                if (layout.ImageBorderType == ImageBorderType.Shadow)
-                {
-                    using (var shadow = new SolidBrush(Color.FromArgb(96, Color.Black)))
-                        graphics.FillRectangle(shadow, border.Left + thickness + 2, border.Bottom, border.Width, thickness + 2);
-                }
                 using (var pen = new Pen(layout.ImageBorderColor, thickness))
                 {
                     pen.Alignment = System.Drawing.Drawing2D.PenAlignment.Inset;

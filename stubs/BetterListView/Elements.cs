@@ -36,8 +36,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     public enum ImageBorderType
     {
         None,
-        Single,
-        Shadow
+        Single
     }
 
     public enum BetterListViewToolTipLocation
@@ -167,7 +166,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         }
 
         /// <summary>The list the item is in, or null.</summary>
-        public BetterListView ListView { get; internal set; }
+        internal BetterListView ListView { get; set; }
 
         /// <summary>Repaints the item.</summary>
         public void Invalidate()
@@ -196,11 +195,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
         public BetterListViewItem this[int index]
         {
             get { return items[index]; }
-        }
-
-        public void Add(BetterListViewItem item)
-        {
-            AddRange(new[] { item });
         }
 
         public void AddRange(IEnumerable<BetterListViewItem> range)

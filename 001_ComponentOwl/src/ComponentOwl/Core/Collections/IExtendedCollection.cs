@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -9,6 +8,5 @@ namespace ComponentOwl.Core.Collections
     /// </summary>
     public interface IExtendedCollection<TItem> : ICollection, ICollection<TItem>
     {
-        void AddRange(IEnumerable items);
     }
 }
