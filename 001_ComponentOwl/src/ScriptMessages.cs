@@ -127,6 +127,7 @@ internal static class ScriptMessages {
         }
 
         throw new ComponentOwl.Core.Services.ScriptException(
+            result,
             String.Format(
                 Strings.a(39822),
                 result,

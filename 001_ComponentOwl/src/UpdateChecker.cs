@@ -72,6 +72,12 @@ internal sealed class UpdateChecker
         string errorMessage;
         Dictionary<string, string> values;
         ScriptMessages.ParseResponse(response, out errorCode, out errorMessage, out values);
+        // ParseResponse throws for the defined error codes only; any other code but zero is the
+        // service's own error, not version data.
+        if (errorCode != 0)
+        {
+            throw new UpdateException(string.Format(Strings.a(0x9B8E), errorCode, errorMessage));
+        }
         // Both keys are verified before anything is read, so a partial response fails as
         // UpdateException rather than KeyNotFoundException.
         if (!values.ContainsKey(Strings.a(0x9262)))

@@ -611,7 +611,7 @@ internal sealed class BugReport {
         string responseMessage;
         System.Collections.Generic.Dictionary<string, string> responseResponse;
         ScriptMessages.ParseResponse(response, out responseResult, out responseMessage, out responseResponse);
-        return true;
+        return responseResult == (int)ComponentOwl.Core.Services.ScriptResult.Ok;
     }
 
     public static string FormatExceptionDetails(System.Exception exception) {
