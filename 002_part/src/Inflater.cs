@@ -140,8 +140,8 @@ internal sealed class Inflater
                 if (this.storedRemaining > 0)
                 {
                     // Stored bytes also go into the window so later blocks can refer back to them.
-                    int chunk = Math.Min(count, this.storedRemaining);
-                    this.reader.ReadBytes(buffer, offset, chunk);
+                    // Only the bytes the stream actually delivered are counted.
+                    int chunk = this.reader.ReadBytes(buffer, offset, Math.Min(count, this.storedRemaining));
                     this.window.Write(buffer, offset, chunk);
                     this.storedRemaining -= chunk;
                     offset += chunk;
@@ -411,12 +411,14 @@ internal sealed class Inflater
 
         /// <summary>
         /// Reads straight from the stream, so the bit buffer must be empty, as it is after
-        /// AlignToByte followed by ReadBits(16). Stream.Read may return fewer than count bytes.
+        /// AlignToByte followed by ReadBits(16). Stream.Read may return fewer than count bytes, so
+        /// it returns how many it read.
         /// </summary>
-        internal void ReadBytes(byte[] buffer, int offset, int count)
+        internal int ReadBytes(byte[] buffer, int offset, int count)
         {
             int read = this.stream.Read(buffer, offset, count);
             this.position += read << 3;
+            return read;
         }
     }
 
