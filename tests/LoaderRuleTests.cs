@@ -25,6 +25,25 @@ public class LoaderRuleTests
     {
     }
 
+    private sealed class CountingProvider : CustomLoadingProvider
+    {
+        public int Applied;
+
+        public CountingProvider(BetterThumbnailBrowser browser) : base(browser)
+        {
+        }
+
+        protected override void LoadItemAsync(BetterThumbnailBrowserItem item, Size targetImageSize, out ILoadingProviderData data)
+        {
+            data = null;
+        }
+
+        protected override void LoadItemSync(BetterThumbnailBrowserItem item, ILoadingProviderData data)
+        {
+            Applied++;
+        }
+    }
+
     [Fact]
     public void WorkerReportsFaultCompletionAndCancel()
     {
@@ -84,6 +103,12 @@ public class LoaderRuleTests
         provider.LoadItems();
         Assert.Equal(2, provider.Applied);
         Assert.Throws<ArgumentOutOfRangeException>(() => provider.LoadItem(item, Size.Empty, true));
+
+        var custom = new CountingProvider(browser);
+        custom.LoadItem(item, new Size(10, 10), false);
+        custom.LoadItems();
+        custom.LoadItems();
+        Assert.Equal(1, custom.Applied);
         browser.Dispose();
     }
 }

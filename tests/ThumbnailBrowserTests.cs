@@ -161,9 +161,11 @@ public class ThumbnailBrowserTests : IDisposable
             }
             using (var host = new Host())
             {
-                LoadingFinishedEventArgs failed = host.Load(folder);
-                Assert.Equal(LoadingFinishReason.Failed, failed.Reason);
-                Assert.NotNull(failed.Exception);
+                // A file that is not an image is left blank, and closed again; the others still load.
+                Assert.Equal(LoadingFinishReason.Succeeded, host.Load(folder).Reason);
+                Assert.Null(Item(host.Browser, "broken.jpg").Image);
+                Assert.Equal(new Size(50, 50), Item(host.Browser, "small.gif").Image.Size);
+                new FileStream(Path.Combine(folder, "broken.jpg"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             }
         });
     }

@@ -78,83 +78,103 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 
 			Stream fileStream = new FileStream(st, FileMode.Open, FileAccess.Read, FileShare.Read);
-			// Validation is skipped so only the header is parsed here; the full decode is left
-			// until the image is drawn or cloned.
-			var imageFile = Image.FromStream(fileStream, false, false);
-
-			// The maximum size is always the full file's size, even when a smaller embedded
-			// thumbnail replaces the pixels below.
-			maximumImageSize = imageFile.Size;
-			if (LoadExifThumbnails)
+			try
 			{
-				foreach (var pi in imageFile.PropertyItems)
+				// Validation is skipped so only the header is parsed here; the full decode is left
+				// until the image is drawn or copied.
+				Image imageFile;
+				try
 				{
-					if (pi.Id == ExifThumbnailDataTag && pi.Len > 0)
+					imageFile = Image.FromStream(fileStream, false, false);
+				}
+				catch (ArgumentException)
+				{
+					// A file that is not an image yields the same "nothing loaded" result as a
+					// missing one, so the loading goes on with the other items.
+					image = null;
+					maximumImageSize = Size.Empty;
+					data = null;
+					return;
+				}
+
+				// The maximum size is always the full file's size, even when a smaller embedded
+				// thumbnail replaces the pixels below.
+				maximumImageSize = imageFile.Size;
+				if (LoadExifThumbnails)
+				{
+					foreach (var pi in imageFile.PropertyItems)
 					{
-						// The bytes are copied into a private buffer so the thumbnail stream
-						// outlives the file image that owns the property.
-						var bytes = new byte[pi.Len];
-						pi.Value.CopyTo(bytes, 0);
-						var exifStream = new MemoryStream(bytes, 0, pi.Len, false);
-						Image exifImage;
-						try
+						if (pi.Id == ExifThumbnailDataTag && pi.Len > 0)
 						{
-							// An embedded thumbnail that cannot be decoded throws
-							// ArgumentException, so it is skipped and the full image is used.
-							exifImage = Image.FromStream(exifStream, false, true);
-						}
-						catch (ArgumentException)
-						{
-							exifImage = null;
-						}
-						// The thumbnail replaces the full image only when it already reaches the
-						// target in at least one dimension; a smaller one would have to be scaled
-						// up.
-						if (exifImage != null && CompareSizes(exifImage.Size, targetImageSize) >= 0)
-						{
-							// The swap also replaces the stream, because GDI+ needs a stream kept
-							// open for as long as an image read from it is alive.
-							imageFile.Dispose();
-							fileStream.Close();
-							fileStream.Dispose();
-							imageFile = exifImage;
-							fileStream = exifStream;
-						}
-						else
-						{
-							if (exifImage != null) exifImage.Dispose();
-							exifStream.Close();
-							exifStream.Dispose();
+							// The bytes are copied into a private buffer so the thumbnail stream
+							// outlives the file image that owns the property.
+							var bytes = new byte[pi.Len];
+							pi.Value.CopyTo(bytes, 0);
+							var exifStream = new MemoryStream(bytes, 0, pi.Len, false);
+							Image exifImage;
+							try
+							{
+								// An embedded thumbnail that cannot be decoded throws
+								// ArgumentException, so it is skipped and the full image is used.
+								exifImage = Image.FromStream(exifStream, false, true);
+							}
+							catch (ArgumentException)
+							{
+								exifImage = null;
+							}
+							// The thumbnail replaces the full image only when it already reaches the
+							// target in at least one dimension; a smaller one would have to be scaled
+							// up.
+							if (exifImage != null && CompareSizes(exifImage.Size, targetImageSize) >= 0)
+							{
+								// The swap also replaces the stream, because GDI+ needs a stream kept
+								// open for as long as an image read from it is alive.
+								imageFile.Dispose();
+								fileStream.Close();
+								fileStream.Dispose();
+								imageFile = exifImage;
+								fileStream = exifStream;
+							}
+							else
+							{
+								if (exifImage != null) exifImage.Dispose();
+								exifStream.Close();
+								exifStream.Dispose();
+							}
 						}
 					}
 				}
-			}
 
-			// Images are only scaled down; a result of 0 or -1 keeps the original pixels, so small
-			// images stay small.
-			if (CompareSizes(imageFile.Size, targetImageSize) > 0)
-			{
-				var scaledSize = Painter.ToIsotropicSize(imageFile.Size, targetImageSize, false, false);
-				// The scaled size keeps the aspect ratio, e.g. 4000x3000 into 200x200 becomes
-				// 200x150.
-				var image2 = new Bitmap(scaledSize.Width, scaledSize.Height, PixelFormat.Format32bppArgb);
-				var graphics = Graphics.FromImage(image2);
-				graphics.InterpolationMode = this.InterpolationMode;
-				// TileFlipXY mirrors the source at its edges, so interpolation does not blend
-				// transparent pixels into the border.
-				graphics.DrawImage(imageFile, new Rectangle(0, 0, scaledSize.Width, scaledSize.Height), 0, 0, imageFile.Width, imageFile.Height, GraphicsUnit.Pixel, imageAttributes);
-				graphics.Dispose();
-				image = image2;
+				// Images are only scaled down; a result of 0 or -1 keeps the original pixels, so small
+				// images stay small.
+				if (CompareSizes(imageFile.Size, targetImageSize) > 0)
+				{
+					var scaledSize = Painter.ToIsotropicSize(imageFile.Size, targetImageSize, false, false);
+					// The scaled size keeps the aspect ratio, e.g. 4000x3000 into 200x200 becomes
+					// 200x150.
+					var image2 = new Bitmap(scaledSize.Width, scaledSize.Height, PixelFormat.Format32bppArgb);
+					var graphics = Graphics.FromImage(image2);
+					graphics.InterpolationMode = this.InterpolationMode;
+					// TileFlipXY mirrors the source at its edges, so interpolation does not blend
+					// transparent pixels into the border.
+					graphics.DrawImage(imageFile, new Rectangle(0, 0, scaledSize.Width, scaledSize.Height), 0, 0, imageFile.Width, imageFile.Height, GraphicsUnit.Pixel, imageAttributes);
+					graphics.Dispose();
+					image = image2;
+				}
+				else
+				{
+					// A copy is drawn because imageFile and its stream are disposed just below; a clone
+					// could still read its pixels from the closed stream.
+					image = new Bitmap(imageFile);
+				}
+				imageFile.Dispose();
 			}
-			else
+			finally
 			{
-				// A clone is returned because imageFile and its stream are disposed just below.
-				image = (Image)imageFile.Clone();
+				// The stream is closed also when the file is not a valid image and decoding throws.
+				fileStream.Close();
+				fileStream.Dispose();
 			}
-			imageFile.Dispose();
-
-			fileStream.Close();
-			fileStream.Dispose();
 			data = null;
 		}
 
