@@ -31,6 +31,17 @@ namespace ComponentOwl.BetterThumbnailBrowser.Samples.VB
 			this.imageStarsInactive = System.Drawing.Image.FromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream("ComponentOwl.BetterThumbnailBrowser.Samples.VB.stars-inactive.png"));
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			// The base stops loading first, since that may still paint items with the stars.
+			base.Dispose(disposing);
+			if (disposing)
+			{
+				this.imageStars.Dispose();
+				this.imageStarsInactive.Dispose();
+			}
+		}
+
 		protected override void OnMouseMove(System.Windows.Forms.MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
