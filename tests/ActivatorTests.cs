@@ -39,7 +39,7 @@ public class ActivatorTests : IDisposable
 
     internal static License OtherProductLicense()
     {
-        return new License("ABCDEFGH12345678", "other-product", License.EditionFull, 1, b.df(DateTime.Now), "Owner", "AAAA", "owner@example.com");
+        return new License("ABCDEFGH12345678", "other-product", License.EditionFull, 1, TimestampConverter.ToTimestamp(DateTime.Now), "Owner", "AAAA", "owner@example.com");
     }
 
     private static void WithForm(Action<MainForm> body)
@@ -64,7 +64,7 @@ public class ActivatorTests : IDisposable
             Assert.Equal(LicenseManager.GetFingerprint(), Ui.Find<TextBox>(form, "activationInfoText").Text);
             var product = Ui.Find<ComboBox>(form, "productChoice");
             Assert.Equal(3, product.Items.Count);
-            Assert.Equal(Launcher.Revision, ((ComponentRecord)product.SelectedItem).ComponentId);
+            Assert.Equal(Launcher.DefaultEditionId, ((ComponentRecord)product.SelectedItem).ComponentId);
             Assert.True(form.Enabled);
         });
     }
@@ -169,11 +169,11 @@ public class ActivatorTests : IDisposable
         WithForm(form =>
         {
             string status = Ui.Find<Label>(form, "messageLabel").Text;
-            Assert.StartsWith(Resources.PortingAssistant2022TypeInvalid, status);
-            Assert.Contains(Launcher.ServersById[License.EditionFull].ComponentName, status);
+            Assert.StartsWith(Resources.StatusInvalid, status);
+            Assert.Contains(Launcher.EditionsById[License.EditionFull].ComponentName, status);
         });
         File.WriteAllBytes(Settings.Default.LicensePath, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
-        WithForm(form => Assert.StartsWith(Resources.PortingAssistant2022TypeUnavailable, Ui.Find<Label>(form, "messageLabel").Text));
+        WithForm(form => Assert.StartsWith(Resources.StatusCheckFailed, Ui.Find<Label>(form, "messageLabel").Text));
     }
 
     [Fact]

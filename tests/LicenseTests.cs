@@ -17,7 +17,7 @@ public class LicenseTests
         Assert.False(License.IsValidEditionCode(0));
         Assert.True(License.IsValidEmail("owner@example.com"));
         Assert.False(License.IsValidEmail("owner@"));
-        Assert.False(License.IsTimestampCurrent(b.df(DateTime.Now) + 3600));
+        Assert.False(License.IsTimestampCurrent(TimestampConverter.ToTimestamp(DateTime.Now) + 3600));
         Assert.Throws<ArgumentException>(() => new License("ABCDEFGH12345678", "product", License.EditionTrial, 1, 0, "", "", ""));
     }
 
@@ -28,7 +28,7 @@ public class LicenseTests
         License license = ActivatorTests.OtherProductLicense();
         license.Save(path);
         Assert.Equal(license, License.Load(path));
-        Assert.Equal(license.IssuedAt, b.df(TimestampConverter.ToDateTime(license.IssuedAt)));
+        Assert.Equal(license.IssuedAt, TimestampConverter.ToTimestamp(TimestampConverter.ToDateTime(license.IssuedAt)));
 
         File.WriteAllBytes(path, new byte[16]);
         Assert.Throws<ActivationException>(() => License.Load(path));
@@ -42,9 +42,9 @@ public class LicenseTests
         License other = ActivatorTests.OtherProductLicense();
         Assert.False(LicenseManager.ValidateLicense(other, "thumbnail-control", License.EditionFull, 1));
         Assert.Same(other, LicenseManager.Current);
-        var edition = new License("ABCDEFGH12345678", "thumbnail-control", 4, 1, b.df(DateTime.Now), "", "AAAA", "");
+        var edition = new License("ABCDEFGH12345678", "thumbnail-control", 4, 1, TimestampConverter.ToTimestamp(DateTime.Now), "", "AAAA", "");
         Assert.False(LicenseManager.ValidateLicense(edition, "thumbnail-control", License.EditionFull, 1));
-        var machine = new License("ABCDEFGH12345678", "thumbnail-control", License.EditionFull, 1, b.df(DateTime.Now), "", Convert.ToBase64String(new byte[256]), "");
+        var machine = new License("ABCDEFGH12345678", "thumbnail-control", License.EditionFull, 1, TimestampConverter.ToTimestamp(DateTime.Now), "", Convert.ToBase64String(new byte[256]), "");
         Assert.False(LicenseManager.ValidateLicense(machine, "thumbnail-control", License.EditionFull, 1));
         Assert.Equal(LicenseManager.GetFingerprint(), LicenseManager.GetFingerprint());
     }

@@ -415,7 +415,7 @@ public class ThumbnailBrowserTests : IDisposable
             timer.Start();
             Ui.AnswerMessageBoxes(BetterThumbnailBrowser.ShowOfflineActivationDialog);
             timer.Stop();
-            Assert.Equal(Launcher.Activation.Name + ComponentOwl.Activator.Properties.Resources.PortingAssistant2022TypeActivation, opened);
+            Assert.Equal(Launcher.Activation.Name + ComponentOwl.Activator.Properties.Resources.TitleSuffix, opened);
         });
     }
 }

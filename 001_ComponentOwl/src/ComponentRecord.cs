@@ -19,8 +19,8 @@ internal sealed class ComponentRecord
     public ComponentRecord(int id, string name)
     {
         // The id is checked with License.IsValidEditionCode before it is stored.
-        global::a.g(License.IsValidEditionCode(id), Strings.a(0xA686));
-        global::a.ar(name, Strings.a(0x9267));
+        global::Guard.IsTrue(License.IsValidEditionCode(id), Strings.a(0xA686));
+        global::Guard.NotNullOrEmpty(name, Strings.a(0x9267));
         componentId = id;
         componentName = name;
     }

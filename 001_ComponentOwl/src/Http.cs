@@ -4,7 +4,7 @@ using System.Net;
 using System.Text;
 
 /// <summary>Posts requests to the service scripts.</summary>
-internal static class h
+internal static class ScriptClient
 {
     private const int TimeoutMs = 30000;
 
@@ -12,7 +12,7 @@ internal static class h
     /// POSTs the body to the url, through the proxy when one is given. True with the answer;
     /// false with the reason when the request fails or the service refuses it.
     /// </summary>
-    public static bool l(string clientKey, string url, string body, NetworkCredential credentials, IWebProxy proxy, out string response)
+    public static bool Post(string clientKey, string url, string body, NetworkCredential credentials, IWebProxy proxy, out string response)
     {
         try
         {
@@ -49,31 +49,26 @@ internal static class h
 }
 
 /// <summary>Outcome of an update check.</summary>
-internal enum q
+internal enum UpdateCheckResult
 {
     /// <summary>A newer version is available.</summary>
-    a,
+    UpdateAvailable,
     /// <summary>The installed version is the latest.</summary>
-    b,
+    UpToDate,
     /// <summary>The check was skipped or failed.</summary>
-    c
+    NotChecked
 }
 
 /// <summary>How often updates are checked automatically.</summary>
 internal enum UpdateInterval
 {
     /// <summary>Never automatically.</summary>
-    a,
-    /// <summary>Always.</summary>
-    b,
-    /// <summary>Daily.</summary>
-    c,
-    /// <summary>Weekly.</summary>
-    d,
-    /// <summary>Monthly.</summary>
-    e,
-    /// <summary>Yearly.</summary>
-    f
+    Never,
+    Always,
+    Daily,
+    Weekly,
+    Monthly,
+    Yearly
 }
 
 /// <summary>A StringWriter that reports the encoding it is given, so XML declares it.</summary>

@@ -30,10 +30,10 @@ internal sealed class InstallLocation
     public InstallLocation(string name, string downloadUrl, int rank, string folder)
     {
         // The name must satisfy License.IsValidProductCode and the rank License.IsValidSeatCount.
-        global::a.g(License.IsValidProductCode(name), Strings.a(0xA75A));
-        global::a.ar(downloadUrl, Strings.a(0x9267));
-        global::a.g(License.IsValidSeatCount(rank), Strings.a(0x9002));
-        global::a.ar(folder, Strings.a(0x921A));
+        global::Guard.IsTrue(License.IsValidProductCode(name), Strings.a(0xA75A));
+        global::Guard.NotNullOrEmpty(downloadUrl, Strings.a(0x9267));
+        global::Guard.IsTrue(License.IsValidSeatCount(rank), Strings.a(0x9002));
+        global::Guard.NotNullOrEmpty(folder, Strings.a(0x921A));
         this.name = name;
         this.downloadUrl = downloadUrl;
         this.rank = rank;
@@ -41,7 +41,7 @@ internal sealed class InstallLocation
         // platform separator. It is then checked before being stored, so InstallPath is only set
         // once that check has run.
         string path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + Path.DirectorySeparatorChar + folder;
-        global::a.z(path, Strings.a(0xA774));
+        global::Guard.IsWritablePath(path, Strings.a(0xA774));
         installPath = path;
     }
 }

@@ -22,7 +22,7 @@ internal static class Launcher
     private const string EmailKey = "email";
     private const string ActivationKeyKey = "activation_key";
 
-    private static readonly Dictionary<int, ComponentRecord> serversById = new Dictionary<int, ComponentRecord>
+    private static readonly Dictionary<int, ComponentRecord> editionsById = new Dictionary<int, ComponentRecord>
     {
         { License.EditionTrial, new ComponentRecord(License.EditionTrial, "Trial edition") },
         { License.EditionFree, new ComponentRecord(License.EditionFree, "Free edition") },
@@ -35,13 +35,13 @@ internal static class Launcher
     }
 
     /// <summary>Edition id to edition.</summary>
-    public static Dictionary<int, ComponentRecord> ServersById
+    public static Dictionary<int, ComponentRecord> EditionsById
     {
-        get { return serversById; }
+        get { return editionsById; }
     }
 
     /// <summary>The edition preselected in the dialog.</summary>
-    public static int Revision
+    public static int DefaultEditionId
     {
         get { return License.EditionFull; }
     }
@@ -73,7 +73,7 @@ internal static class Launcher
             { SystemKeyKey, LicenseManager.GetFingerprint() },
         };
         string response;
-        if (!h.l(server.ClientKey, server.BuildUrl(ServiceConfig.ActivateAction), ScriptMessages.BuildRequestXml(request), server.Credentials, proxy, out response))
+        if (!ScriptClient.Post(server.ClientKey, server.BuildUrl(ServiceConfig.ActivateAction), ScriptMessages.BuildRequestXml(request), server.Credentials, proxy, out response))
         {
             error = response;
             return false;

@@ -10,12 +10,12 @@ internal static class ScriptMessages {
 
     public static string BuildRequestXml(Dictionary<string, string> values) {
         // Validate.
-        global::a.aw(values, Strings.a(39786));
+        global::Guard.NotNull(values, Strings.a(39786));
         foreach (KeyValuePair<string, string> keyValue in values) {
             string key = keyValue.Key;
             string value = keyValue.Value;
-            global::a.bk(key, Strings.a(39778));
-            global::a.aw(value, Strings.a(39693));
+            global::Guard.IsElementName(key, Strings.a(39778));
+            global::Guard.NotNull(value, Strings.a(39693));
         }
 
         // Erstelle Output.
@@ -44,7 +44,7 @@ internal static class ScriptMessages {
     public static void ParseResponse(string response, out int errorCode, out string errorMessage,
                           out Dictionary<string, string> values) {
         // Hole die Antwortinformationen ab.
-        global::a.ar(response, Strings.a(39680));
+        global::Guard.NotNullOrEmpty(response, Strings.a(39680));
         XmlNode xmlResponse;
         FindResponseNode(response, out errorCode, out errorMessage, out xmlResponse);
 
@@ -57,7 +57,7 @@ internal static class ScriptMessages {
 
     public static void FindResponseNode(string response, out int errorCode, out string errorMessage, out XmlNode responseNode) {
         // Validiere.
-        global::a.ar(response, Strings.a(39680));
+        global::Guard.NotNullOrEmpty(response, Strings.a(39680));
 
         // Hole die Antwortinformationen ab.
         XmlDocument xResponse;
@@ -74,7 +74,7 @@ internal static class ScriptMessages {
 
     public static void LoadResponseDocument(string response, out int errorCode, out string errorMessage, out XmlDocument document) {
         // Validiere.
-        global::a.ar(response, Strings.a(39680));
+        global::Guard.NotNullOrEmpty(response, Strings.a(39680));
 
         // Hole die Antwortinformationen ab.
         document = new XmlDocument();

@@ -39,11 +39,11 @@ internal sealed class ServiceConfig {
     }
 
     public ServiceConfig(string serverUrl, string clientKey, string userName, string password, string scriptBaseUrl) {
-        global::a.ar(serverUrl, Strings.a(37479));
-        global::a.ar(clientKey, Strings.a(35652));
-        global::a.aw(userName, Strings.a(39842));
-        global::a.aw(password, Strings.a(38997));
-        global::a.aw(scriptBaseUrl, Strings.a(38988));
+        global::Guard.NotNullOrEmpty(serverUrl, Strings.a(37479));
+        global::Guard.NotNullOrEmpty(clientKey, Strings.a(35652));
+        global::Guard.NotNull(userName, Strings.a(39842));
+        global::Guard.NotNull(password, Strings.a(38997));
+        global::Guard.NotNull(scriptBaseUrl, Strings.a(38988));
 
         this.serverUrl = serverUrl;
         this.clientKey = clientKey;

@@ -11,62 +11,62 @@ internal sealed class UpdateChecker
     private const int MaxVersionPart = 0xff;
     private const long VersionPartBase = 0x100L;
     public static readonly DateTime BaseDate = new DateTime(2009, 1, 1).ToUniversalTime();
-    public static q CheckForUpdate(ServiceConfig config, DateTime now, DateTime lastCheck, UpdateInterval interval, string productCode, Version currentVersion, bool suppressAutomatic, bool isAutomatic, out Version latestVersion, out string downloadUrl)
+    public static UpdateCheckResult CheckForUpdate(ServiceConfig config, DateTime now, DateTime lastCheck, UpdateInterval interval, string productCode, Version currentVersion, bool suppressAutomatic, bool isAutomatic, out Version latestVersion, out string downloadUrl)
     {
-        global::a.aw(config, Strings.a(0x9244));
-        global::a.q(now.Kind, DateTimeKind.Utc, Strings.a(0x987F), Strings.a(0x986A));
-        global::a.g(now.Ticks >= BaseDate.Ticks, Strings.a(0x9815));
-        global::a.q(lastCheck.Kind, DateTimeKind.Utc, Strings.a(0x982A), Strings.a(0x986A));
-        global::a.g(lastCheck.Ticks >= BaseDate.Ticks, Strings.a(0x98C9));
-        global::a.g(License.IsValidProductCode(productCode), Strings.a(0x904C));
-        global::a.aw(currentVersion, Strings.a(0x9896));
-        global::a.bc(currentVersion.Major, 0, MaxVersionPart, Strings.a(0x9881));
-        global::a.bc(currentVersion.Minor, 0, MaxVersionPart, Strings.a(0x98AE));
-        global::a.bc(currentVersion.Build, 0, MaxVersionPart, Strings.a(0x9957));
-        global::a.bc(currentVersion.Revision, 0, MaxVersionPart, Strings.a(0x997C));
+        global::Guard.NotNull(config, Strings.a(0x9244));
+        global::Guard.AreEqual(now.Kind, DateTimeKind.Utc, Strings.a(0x987F), Strings.a(0x986A));
+        global::Guard.IsTrue(now.Ticks >= BaseDate.Ticks, Strings.a(0x9815));
+        global::Guard.AreEqual(lastCheck.Kind, DateTimeKind.Utc, Strings.a(0x982A), Strings.a(0x986A));
+        global::Guard.IsTrue(lastCheck.Ticks >= BaseDate.Ticks, Strings.a(0x98C9));
+        global::Guard.IsTrue(License.IsValidProductCode(productCode), Strings.a(0x904C));
+        global::Guard.NotNull(currentVersion, Strings.a(0x9896));
+        global::Guard.InRange(currentVersion.Major, 0, MaxVersionPart, Strings.a(0x9881));
+        global::Guard.InRange(currentVersion.Minor, 0, MaxVersionPart, Strings.a(0x98AE));
+        global::Guard.InRange(currentVersion.Build, 0, MaxVersionPart, Strings.a(0x9957));
+        global::Guard.InRange(currentVersion.Revision, 0, MaxVersionPart, Strings.a(0x997C));
         // A suppressed automatic check returns before any interval or network work. A manual check
         // (isAutomatic false) is never stopped here.
         if (suppressAutomatic && isAutomatic)
         {
             latestVersion = null;
             downloadUrl = null;
-            return q.c;
+            return UpdateCheckResult.NotChecked;
         }
-        // UpdateInterval.a stops automatic checks entirely. A manual check still reaches the
+        // UpdateInterval.Never stops automatic checks entirely. A manual check still reaches the
         // service.
-        if (interval == UpdateInterval.a && isAutomatic)
+        if (interval == UpdateInterval.Never && isAutomatic)
         {
             latestVersion = null;
             downloadUrl = null;
-            return q.c;
+            return UpdateCheckResult.NotChecked;
         }
         // Both times were required to be UTC, so the subtraction is not skewed by local offsets.
         TimeSpan elapsed = now.Subtract(lastCheck);
         // Automatic checks run only once the chosen period is strictly exceeded. For example, with
-        // UpdateInterval.d, 7.0 days elapsed is skipped and 7.1 days is checked. UpdateInterval.b
+        // UpdateInterval.Weekly, 7.0 days elapsed is skipped and 7.1 days is checked. UpdateInterval.Always
         // checks every time, and manual checks ignore the interval. An interval value matching
         // none of these branches skips an automatic check.
-        if (isAutomatic && interval != UpdateInterval.b && !(
-            (interval == UpdateInterval.c && elapsed.TotalDays > 1) ||
-            (interval == UpdateInterval.d && elapsed.TotalDays > 7) ||
-            (interval == UpdateInterval.e && elapsed.TotalDays > 30) ||
-            (interval == UpdateInterval.f && elapsed.TotalDays > 365)
+        if (isAutomatic && interval != UpdateInterval.Always && !(
+            (interval == UpdateInterval.Daily && elapsed.TotalDays > 1) ||
+            (interval == UpdateInterval.Weekly && elapsed.TotalDays > 7) ||
+            (interval == UpdateInterval.Monthly && elapsed.TotalDays > 30) ||
+            (interval == UpdateInterval.Yearly && elapsed.TotalDays > 365)
             ))
         {
             latestVersion = null;
             downloadUrl = null;
-            return q.c;
+            return UpdateCheckResult.NotChecked;
         }
         Dictionary<string, string> request = new Dictionary<string, string>(1);
         request.Add(Strings.a(0x90B0), productCode);
         string response;
         // A failed request returns the same result as the skipped paths, with both outputs null,
         // instead of throwing.
-        if (!h.l(config.ClientKey, config.BuildUrl(Strings.a(0x9966)), ScriptMessages.BuildRequestXml(request), config.Credentials, null, out response))
+        if (!ScriptClient.Post(config.ClientKey, config.BuildUrl(Strings.a(0x9966)), ScriptMessages.BuildRequestXml(request), config.Credentials, null, out response))
         {
             latestVersion = null;
             downloadUrl = null;
-            return q.c;
+            return UpdateCheckResult.NotChecked;
         }
         int errorCode;
         string errorMessage;
@@ -150,9 +150,9 @@ internal sealed class UpdateChecker
         downloadUrl = values[Strings.a(0x9927)];
         if (latestNumber > currentNumber)
         {
-            return q.a;
+            return UpdateCheckResult.UpdateAvailable;
         }
-        return q.b;
+        return UpdateCheckResult.UpToDate;
     }
     private static uint ToVersionNumber(Version version)
     {

@@ -136,21 +136,21 @@ internal sealed class License {
     /// <param name="email">The e-mail address of the person the license has been issued to.</param>
     public License(string serialNumber, string productCode, int editionCode, int licensedSeats, long issuedAt, string ownerName,
              string activationKey, string email) {
-        global::a.g(IsValidSerialNumber(serialNumber), Strings.a(39998));
-        global::a.g(IsValidProductCode(productCode), Strings.a(40152));
-        global::a.g(IsValidEditionCode(editionCode), Strings.a(40128));
-        global::a.g(IsValidSeatCount(licensedSeats), Strings.a(40168));
-        global::a.g(IsTimestampCurrent(issuedAt), Strings.a(40080));
-        global::a.aw(ownerName, Strings.a(37479));
-        global::a.aw(activationKey, Strings.a(32850));
-        global::a.g(IsValidEmail(email), Strings.a(40116));
+        global::Guard.IsTrue(IsValidSerialNumber(serialNumber), Strings.a(39998));
+        global::Guard.IsTrue(IsValidProductCode(productCode), Strings.a(40152));
+        global::Guard.IsTrue(IsValidEditionCode(editionCode), Strings.a(40128));
+        global::Guard.IsTrue(IsValidSeatCount(licensedSeats), Strings.a(40168));
+        global::Guard.IsTrue(IsTimestampCurrent(issuedAt), Strings.a(40080));
+        global::Guard.NotNull(ownerName, Strings.a(37479));
+        global::Guard.NotNull(activationKey, Strings.a(32850));
+        global::Guard.IsTrue(IsValidEmail(email), Strings.a(40116));
 
         if (serialNumber.Equals(Strings.a(35310), StringComparison.Ordinal)) {
-            global::a.q(editionCode, 1, Strings.a(37180), Strings.a(40272));
+            global::Guard.AreEqual(editionCode, 1, Strings.a(37180), Strings.a(40272));
         } else if (serialNumber.Equals(Strings.a(35301), StringComparison.Ordinal)) {
-            global::a.q(editionCode, 2, Strings.a(37180), Strings.a(40317));
+            global::Guard.AreEqual(editionCode, 2, Strings.a(37180), Strings.a(40317));
         } else {
-            global::a.g(editionCode > 0 && editionCode != 1 && editionCode != 2, Strings.a(40297));
+            global::Guard.IsTrue(editionCode > 0 && editionCode != 1 && editionCode != 2, Strings.a(40297));
         }
 
         this.serialNumber = serialNumber;
@@ -172,7 +172,7 @@ internal sealed class License {
     ///   The license could not be read from the file.
     /// </exception>
     public static License Load(string path) {
-        global::a.u(path, Strings.a(34257));
+        global::Guard.IsReadablePath(path, Strings.a(34257));
 
         // Datei einlesen
         byte[] bytes;
@@ -353,7 +353,7 @@ internal sealed class License {
     /// <param name="value">The timestamp.</param>
     /// <returns>Returns true if it is valid. Otherwise false is returned.</returns>
     public static bool IsTimestampCurrent(long value) {
-        long currTimestamp = global::b.df(System.DateTime.Now);
+        long currTimestamp = global::TimestampConverter.ToTimestamp(System.DateTime.Now);
 
         if (value < 0) {
             return false;
@@ -375,7 +375,7 @@ internal sealed class License {
     /// </returns>
     public static bool IsValidEmail(string value) {
         string parsedValue = null;
-        return global::a.al(value, global::d.b, Strings.a(39543), ref parsedValue);
+        return global::TextValidation.Matches(value, global::Patterns.Email, Strings.a(39543), ref parsedValue);
     }
 
     /// <summary>
@@ -415,13 +415,13 @@ internal sealed class License {
     ///   Returns zero for other license types and zero if the license is expired.
     /// </remarks>
     public int GetRemainingDays(int daysToTest) {
-        global::a.g(daysToTest > 0, Strings.a(39525));
+        global::Guard.IsTrue(daysToTest > 0, Strings.a(39525));
 
         if (editionCode != 2) {
             return 0;
         }
 
-        int days = (int) System.Math.Ceiling(daysToTest - (global::b.df(System.DateTime.Now) - issuedAt) /
+        int days = (int) System.Math.Ceiling(daysToTest - (global::TimestampConverter.ToTimestamp(System.DateTime.Now) - issuedAt) /
                                       new System.TimeSpan(1, 0, 0, 0).TotalSeconds);
 
         return days < 0 ? 0 : days;
@@ -436,7 +436,7 @@ internal sealed class License {
     /// </exception>
     public void Save(string path) {
         // Validate.
-        global::a.z(path, Strings.a(34257));
+        global::Guard.IsWritablePath(path, Strings.a(34257));
 
         // Lizenz auflösen.
         System.Text.StringBuilder xml = new System.Text.StringBuilder();
@@ -511,11 +511,11 @@ internal sealed class License {
     }
 
     private static System.Security.Cryptography.SymmetricAlgorithm CreateAlgorithm() {
-        var key = global::f.d(Strings.a(39484), global::d.b);
+        var key = global::KeyMaterial.DeriveKey(Strings.a(39484), global::Patterns.Email);
         System.Array.Resize(ref key, 16);
 
         var provider = new System.Security.Cryptography.TripleDESCryptoServiceProvider();
-        provider.IV = global::f.dh(Strings.a(39471));
+        provider.IV = global::KeyMaterial.DeriveIv(Strings.a(39471));
         provider.Key = key;
         return provider;
     }
@@ -539,19 +539,19 @@ internal sealed class BugReport {
     public static bool SendBugReport(ServiceConfig config, string serialNumber, string productCode, string productName, string edition, System.Version version,
                           string email, string message, System.Exception exception, bool isCrash) {
         // Validate.
-        global::a.aw(config, Strings.a(37444));
+        global::Guard.NotNull(config, Strings.a(37444));
         if (!string.IsNullOrEmpty(serialNumber)) {
-            global::a.g(License.IsValidSerialNumber(serialNumber), Strings.a(37083));
+            global::Guard.IsTrue(License.IsValidSerialNumber(serialNumber), Strings.a(37083));
         }
-        global::a.g(License.IsValidProductCode(productCode), Strings.a(36940));
-        global::a.ar(productName, Strings.a(39646));
-        global::a.ar(edition, Strings.a(37180));
-        global::a.aw(version, Strings.a(37474));
-        global::a.aw(email, Strings.a(39634));
+        global::Guard.IsTrue(License.IsValidProductCode(productCode), Strings.a(36940));
+        global::Guard.NotNullOrEmpty(productName, Strings.a(39646));
+        global::Guard.NotNullOrEmpty(edition, Strings.a(37180));
+        global::Guard.NotNull(version, Strings.a(37474));
+        global::Guard.NotNull(email, Strings.a(39634));
         if (email.Length > 0) {
-            global::a.ai(email, Strings.a(39634));
+            global::Guard.IsEmail(email, Strings.a(39634));
         }
-        global::a.aw(message, Strings.a(39624));
+        global::Guard.NotNull(message, Strings.a(39624));
 
         // Prüfen wie der Bugreport genau lauten soll.
         string bugTitle;
@@ -599,11 +599,11 @@ internal sealed class BugReport {
         request.Add(Strings.a(39597), productName);
         request.Add(Strings.a(37180), edition);
         request.Add(Strings.a(37474), version.ToString(4));
-        request.Add(Strings.a(37266), System.Convert.ToString(global::b.df(System.DateTime.Now)));
+        request.Add(Strings.a(37266), System.Convert.ToString(global::TimestampConverter.ToTimestamp(System.DateTime.Now)));
         request.Add(Strings.a(39584), System.Environment.OSVersion.VersionString);
 
         string response;
-        if (!global::h.l(config.ClientKey, config.BuildUrl(Strings.a(39760)), ScriptMessages.BuildRequestXml(request), config.Credentials, null, out response)) {
+        if (!global::ScriptClient.Post(config.ClientKey, config.BuildUrl(Strings.a(39760)), ScriptMessages.BuildRequestXml(request), config.Credentials, null, out response)) {
             return false;
         }
 
@@ -615,7 +615,7 @@ internal sealed class BugReport {
     }
 
     public static string FormatExceptionDetails(System.Exception exception) {
-        global::a.aw(exception, Strings.a(39755));
+        global::Guard.NotNull(exception, Strings.a(39755));
         return string.Format(Strings.a(35392), exception.Message, System.Environment.NewLine, exception.StackTrace);
     }
 }

@@ -31,7 +31,7 @@ internal class ProgressEventArgs : EventArgs {
     public JobResult Destination {
         get { return destination; }
         set {
-            global::a.aw(value, Strings.a(22494));
+            global::Guard.NotNull(value, Strings.a(22494));
             destination = value;
         }
     }

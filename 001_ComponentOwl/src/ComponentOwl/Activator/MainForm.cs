@@ -50,19 +50,19 @@ namespace ComponentOwl.Activator
 			// activation state is loaded.
 			loading = true;
 			Font = LocalizationSupport.GetDesignerFont();
-			Text = Launcher.Activation.Name + Resources.PortingAssistant2022TypeActivation;
+			Text = Launcher.Activation.Name + Resources.TitleSuffix;
 			product.BeginUpdate();
 			int selected = 0;
-			foreach (ComponentRecord componentRecord in Launcher.ServersById.Values)
+			foreach (ComponentRecord componentRecord in Launcher.EditionsById.Values)
 			{
 				product.Items.Add(componentRecord);
-				// This preselects the edition whose id equals Launcher.Revision. If none matches,
+				// This preselects the edition whose id equals Launcher.DefaultEditionId. If none matches,
 				// the first entry stays selected.
-				if (componentRecord.ComponentId == Launcher.Revision)
+				if (componentRecord.ComponentId == Launcher.DefaultEditionId)
 					selected = product.Items.Count - 1;
 			}
 			// With a single edition there is nothing to choose, so the list is shown but locked.
-			product.Enabled = Launcher.ServersById.Count > 1;
+			product.Enabled = Launcher.EditionsById.Count > 1;
 			product.SelectedIndex = selected;
 			product.EndUpdate();
 			applyButton.Font = LocalizationSupport.GetFontWithVariant(FontStyle.Bold);
@@ -263,8 +263,8 @@ namespace ComponentOwl.Activator
 			switch (status)
 			{
 				case ActivationState.NotActivated: text = Resources.StatusNotActivated; foreColor = Color.DimGray; break;
-				case ActivationState.CheckFailed: text = Resources.PortingAssistant2022TypeUnavailable; foreColor = Color.DarkOrange; break;
-				case ActivationState.Invalid: text = Resources.PortingAssistant2022TypeInvalid; foreColor = Color.DarkRed; break;
+				case ActivationState.CheckFailed: text = Resources.StatusCheckFailed; foreColor = Color.DarkOrange; break;
+				case ActivationState.Invalid: text = Resources.StatusInvalid; foreColor = Color.DarkRed; break;
 				case ActivationState.Valid: text = String.Empty; foreColor = Color.DarkGreen; break;
 				// Any ActivationState value without a case here throws, so a new state needs its
 				// own text and colour.
@@ -275,8 +275,8 @@ namespace ComponentOwl.Activator
 				License license = LicenseManager.Current;
 				// A licence for an edition id not in the server list is still shown, under a
 				// generic name.
-				String componentName = Launcher.ServersById.ContainsKey(license.EditionCode)
-					? Launcher.ServersById[license.EditionCode].ComponentName
+				String componentName = Launcher.EditionsById.ContainsKey(license.EditionCode)
+					? Launcher.EditionsById[license.EditionCode].ComponentName
 					: Resources.UnknownComponent;
 				DateTime issuedAt = TimestampConverter.ToDateTime(license.IssuedAt);
 

@@ -39,10 +39,10 @@ namespace ComponentOwl.Activator.Properties
                 resourceCulture = value;
             }
         }
-        internal static string PortingAssistant2022TypeActivation { get { return " Activation"; } }
+        internal static string TitleSuffix { get { return " Activation"; } }
         internal static string StatusNotActivated { get { return "Not activated"; } }
-        internal static string PortingAssistant2022TypeUnavailable { get { return "Licence check unavailable"; } }
-        internal static string PortingAssistant2022TypeInvalid { get { return "Licence invalid"; } }
+        internal static string StatusCheckFailed { get { return "Licence check unavailable"; } }
+        internal static string StatusInvalid { get { return "Licence invalid"; } }
         internal static string UnknownComponent { get { return "Unknown edition"; } }
         internal static string OpenBracket { get { return " ("; } }
         internal static string RightBracket { get { return ") "; } }

@@ -25,7 +25,7 @@ namespace ComponentOwl.Core.Services {
         }
 
         public ScriptException(ScriptResult result, string message) : base(message) {
-            global::a.r(result, ScriptResult.Ok, Strings.a(39805), Strings.a(39802));
+            global::Guard.AreNotEqual(result, ScriptResult.Ok, Strings.a(39805), Strings.a(39802));
             this.result = result;
         }
 
