@@ -116,7 +116,7 @@ internal sealed class Inflater
             }
             else if (this.blockType == FixedBlock)
             {
-                this.tables = HuffmanTables.aew;
+                this.tables = HuffmanTables.Fixed;
                 this.storedRemaining = 0;
                 this.endOfBlock = false;
             }
@@ -126,7 +126,7 @@ internal sealed class Inflater
                 HuffmanCode[] distCodes;
                 this.ReadDynamicTables(this.reader, out litLenCodes, out distCodes);
                 this.storedRemaining = 0;
-                this.tables = HuffmanTables.e(litLenCodes, distCodes);
+                this.tables = HuffmanTables.CreateTables(litLenCodes, distCodes);
                 this.endOfBlock = false;
             }
             return true;
@@ -252,7 +252,7 @@ internal sealed class Inflater
         {
             int baseLength;
             int extraBits;
-            HuffmanTables.h(symbol, out baseLength, out extraBits);
+            HuffmanTables.GetLengthBase(symbol, out baseLength, out extraBits);
             if (extraBits > 0)
             {
                 return baseLength + reader.ReadBits(extraBits);
@@ -263,8 +263,8 @@ internal sealed class Inflater
         private static int DecodeDistance(BitReader reader, HuffmanNode tree)
         {
             int symbol = DecodeSymbol(reader, tree);
-            int baseDistance = HuffmanTables.afa[symbol];
-            int extraBits = HuffmanTables.afb[symbol];
+            int baseDistance = HuffmanTables.DistanceBase[symbol];
+            int extraBits = HuffmanTables.DistanceExtra[symbol];
             if (extraBits <= 0)
             {
                 return baseDistance;
@@ -279,31 +279,31 @@ internal sealed class Inflater
             int litLenCount = reader.ReadBits(5) + 257;
             int distCount = reader.ReadBits(5) + 1;
             int codeLengthCount = reader.ReadBits(4) + 4;
-            int[] order = HuffmanTables.aex;
+            int[] order = HuffmanTables.CodeLengthOrder;
             int[] codeLengthLengths = new int[19];
             for (int i = 0; i < codeLengthCount; i++)
             {
-                // Code-length code lengths arrive in the order held in HuffmanTables.aex. Any that
+                // Code-length code lengths arrive in the order held in HuffmanTables.CodeLengthOrder. Any that
                 // are not sent stay 0.
                 codeLengthLengths[order[i]] = reader.ReadBits(3);
             }
-            HuffmanCode[] codeLengthCodes = HuffmanTables.c(codeLengthLengths);
-            HuffmanNode codeLengthTree = HuffmanTables.f(codeLengthCodes);
+            HuffmanCode[] codeLengthCodes = HuffmanTables.CreateCodes(codeLengthLengths);
+            HuffmanNode codeLengthTree = HuffmanTables.BuildTree(codeLengthCodes);
             // Both alphabets' lengths come as one sequence and are split afterwards at
             // litLenCount.
             int[] lengths = ReadCodeLengths(reader, codeLengthTree, litLenCount + distCount);
             litLenCodes = new HuffmanCode[litLenCount];
             for (int i = 0; i < litLenCount; i++)
             {
-                litLenCodes[i].b = lengths[i];
+                litLenCodes[i].Length = lengths[i];
             }
-            HuffmanTables.d(litLenCodes);
+            HuffmanTables.AssignCodes(litLenCodes);
             distCodes = new HuffmanCode[distCount];
             for (int i = 0; i < distCount; i++)
             {
-                distCodes[i].b = lengths[i + litLenCount];
+                distCodes[i].Length = lengths[i + litLenCount];
             }
-            HuffmanTables.d(distCodes);
+            HuffmanTables.AssignCodes(distCodes);
         }
 
         /// <summary>

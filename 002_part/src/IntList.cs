@@ -25,8 +25,7 @@ internal class IntList
 	{
 		if (this._count == this.items.Length)
 		{
-			int[] array;
-			array = new int[this._count * 2];
+			int[] array = new int[this._count * 2];
 			Array.Copy(this.items, 0, array, 0, this._count);
 			this.items = array;
 		}
