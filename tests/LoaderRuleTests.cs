@@ -52,25 +52,25 @@ public class LoaderRuleTests
         job.Completed += (sender, e) => completed = e;
 
         job.Work = () => { throw new InvalidOperationException("broken"); };
-        JobResult result = job.CancelCheck(new Context());
+        JobResult result = job.Execute(new Context());
         Assert.Equal(JobStatus.Faulted, result.Status);
         Assert.IsType<InvalidOperationException>(result.Exception);
-        Assert.Same(result, completed.Destination);
+        Assert.Same(result, completed.Result);
 
         job.Work = () => { };
-        Assert.Equal(JobStatus.Completed, job.CancelCheck(new Context()).Status);
+        Assert.Equal(JobStatus.Completed, job.Execute(new Context()).Status);
 
         job.CancelQuery += () => true;
         job.Work = () => Assert.True(job.Cancelled());
-        Assert.Equal(JobStatus.Cancelled, job.CancelCheck(new Context()).Status);
+        Assert.Equal(JobStatus.Cancelled, job.Execute(new Context()).Status);
 
         var started = new ManualResetEvent(false);
         job.Work = () => { started.Set(); while (!job.Cancelled()) Thread.Sleep(5); };
-        job.CanStop(new Context());
+        job.Start(new Context());
         started.WaitOne();
         job.Cancel();
         Assert.False(job.IsBusy);
-        Assert.Equal(JobStatus.Cancelled, completed.Destination.Status);
+        Assert.Equal(JobStatus.Cancelled, completed.Result.Status);
 
         job.AllowCancel = false;
         Assert.Throws<JobException>(() => job.Cancel());

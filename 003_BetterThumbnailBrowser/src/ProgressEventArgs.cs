@@ -2,9 +2,9 @@ using System;
 
 internal class ProgressEventArgs : EventArgs {
     private long bytesDone;
-    private LoadContext transfer;
+    private LoadContext context;
     private string name;
-    private JobResult destination;
+    private JobResult result;
     private long totalBytes;
 
     public long BytesDone {
@@ -12,9 +12,9 @@ internal class ProgressEventArgs : EventArgs {
         set { bytesDone = value; }
     }
 
-    public LoadContext Transfer {
-        get { return transfer; }
-        set { transfer = value; }
+    public LoadContext Context {
+        get { return context; }
+        set { context = value; }
     }
 
     public string Name {
@@ -28,11 +28,11 @@ internal class ProgressEventArgs : EventArgs {
         get { return TotalBytes == 0L ? 0 : (int) (BytesDone*100L/TotalBytes); }
     }
 
-    public JobResult Destination {
-        get { return destination; }
+    public JobResult Result {
+        get { return result; }
         set {
             global::Guard.NotNull(value, Strings.a(22494));
-            destination = value;
+            result = value;
         }
     }
 
@@ -45,9 +45,9 @@ internal class ProgressEventArgs : EventArgs {
     /// The chained constructor runs Reset first, so the name and context given here overwrite its
     /// defaults.
     /// </summary>
-    public ProgressEventArgs(string name, LoadContext transfer) : this() {
+    public ProgressEventArgs(string name, LoadContext context) : this() {
         this.name = name;
-        this.transfer = transfer;
+        this.context = context;
     }
 
     public ProgressEventArgs() {
@@ -55,11 +55,10 @@ internal class ProgressEventArgs : EventArgs {
     }
 
     public void Reset() {
-        long start = 0L;
-        BytesDone = start;
+        BytesDone = 0L;
         // Set to 1, not 0, so Percent reads 0 after a reset.
         TotalBytes = 1L;
         Name = string.Empty;
-        Destination = new JobResult(JobStatus.None);
+        Result = new JobResult(JobStatus.None);
     }
 }

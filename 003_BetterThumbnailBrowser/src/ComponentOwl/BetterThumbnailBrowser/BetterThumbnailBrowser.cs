@@ -25,6 +25,9 @@ namespace ComponentOwl.BetterThumbnailBrowser{
         const int DefaultThumbnailSize = 64;
         const int DefaultThumbnailViewSize = 128;
         const int ThumbnailSizesMouseWheelCount = 16;
+        /// <summary>
+        /// Category for loading-related properties used in Property Grid controls.
+        /// </summary>
         internal const string LoadingCategory = @"Loading";
         const BetterListViewColumnHeaderDisplayMode DefaultColumnsDisplayMode = BetterListViewColumnHeaderDisplayMode.ShowAlways;
         const FilenameFormatOptions DefaultFilenameFormatOptions = FilenameFormatOptions.ShowExtension;
@@ -33,10 +36,6 @@ namespace ComponentOwl.BetterThumbnailBrowser{
         /// Represents the character separating the extensions in <see cref="BetterThumbnailBrowser.SupportedExtensions"/>.
         /// </summary>
         public const char ExtensionsSeparator = ';';
-        /// <summary>
-        /// Category for loading-related properties used in Property Grid controls.
-        /// </summary>
-        internal const string LoadingCategoryName = @"Loading";
 
         ItemLoadedEventHandler itemLoadedDelegate;
         LoadingFinishedEventHandler loadingFinishedDelegate;
@@ -66,7 +65,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
 
             // Loading must be initialized before SetThumbnailSize, which locks the snapshot and
             // reads its providers.
-            this.IncializeLoading();
+            this.InitializeLoading();
 
             // Details uses the same size whether columns are shown or not; SetThumbnailSize sets
             // both layouts.
@@ -98,7 +97,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
             // Loading is stopped only on an explicit dispose; the finalizer path does not touch
             // the loader.
             if(disposing){
-                Dispose();
+                DisposeLoading();
             }
 
             base.Dispose(disposing);
@@ -213,7 +212,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
         /// </summary>
         /// <returns><c>true</c> if increasing was succesfull, <c>false</c> otherwise.</returns>
         public bool ZoomIn(){
-            return this.ZoomIn(true);
+            return this.Zoom(true);
         }
         
         /// <summary>
@@ -221,7 +220,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
         /// </summary>
         /// <returns><c>true</c> if decreasing was succesfull, <c>false</c> otherwise.</returns>
         public bool ZoomOut(){
-            return this.ZoomIn(false);
+            return this.Zoom(false);
         }
 
         /// <summary>
@@ -254,10 +253,9 @@ namespace ComponentOwl.BetterThumbnailBrowser{
         /// <param name="view">Desired view type.</param>
         /// <param name="thumbnailSize">New thumbnail size for specified view type.</param>
         public void SetThumbnailSize(BetterListViewView view, Size thumbnailSize){
-            string message = null;
             // The size is validated before any layout is changed, so an invalid size leaves all
             // views untouched.
-            Checks.CheckSize(thumbnailSize, message);
+            Checks.CheckSize(thumbnailSize, null);
 
             // The old size is read before the assignment so the change event and the restart check
             // receive both values.
@@ -304,7 +302,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
 
             // May restart loading when the thumbnails grow, so images are reloaded at the larger
             // target size.
-            this.UpdateLoadingLocationToggleThreshold(size, thumbnailSize);
+            this.RestartLoadingOnExpand(size, thumbnailSize);
 
             OnThumbnailSizeChanged(new ThumbnailSizeChangedEventArgs(view, size, thumbnailSize));
         }
@@ -400,7 +398,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
 
             // Sizes of both views are compared so switching to a view with larger thumbnails
             // reloads images at that size.
-            this.UpdateLoadingLocationToggleThreshold(GetThumbnailSize(eventArgs.ViewOld), GetThumbnailSize(eventArgs.ViewNew));
+            this.RestartLoadingOnExpand(GetThumbnailSize(eventArgs.ViewOld), GetThumbnailSize(eventArgs.ViewNew));
         }
 
         /// <summary>
@@ -408,17 +406,17 @@ namespace ComponentOwl.BetterThumbnailBrowser{
         /// entry up or down. Example: with sizes 32, 64, 96 and a current 70x70, 64 is nearest
         /// (cost 72), so zooming in picks 96 and zooming out picks 32.
         /// </summary>
-        bool ZoomIn(bool zoomIn){
+        bool Zoom(bool zoomIn){
             if(this.thumbnailSizesMouseWheel.Count == 0){
                 return false;
             }
 
             Size currentSize = this.ThumbnailSize;
             int closestIndex = 0;
-            int closestCost = ThumbnailSizesComparer(currentSize, this.thumbnailSizesMouseWheel[0]);
+            int closestCost = ThumbnailSizesDistance(currentSize, this.thumbnailSizesMouseWheel[0]);
 
             for(int i = 1; i < this.thumbnailSizesMouseWheel.Count; ++i){
-                int cost = ThumbnailSizesComparer(currentSize, this.thumbnailSizesMouseWheel[i]);
+                int cost = ThumbnailSizesDistance(currentSize, this.thumbnailSizesMouseWheel[i]);
 
                 if(cost < closestCost){
                     closestIndex = i;
@@ -546,7 +544,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
             this.containingForm = currentContainingForm;
         }
 
-        void IncializeLoading(){
+        void InitializeLoading(){
             this.loader = new ThumbnailLoader();
             this.snapshot = new LoadingSnapshot();
             // The default provider list holds one image provider bound to this control.
@@ -556,7 +554,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
             this.loader.Completed += this.LoaderLoadCompletedHandler;
         }
         
-        void Dispose(){
+        void DisposeLoading(){
             this.StopLoading();
         }
 
@@ -585,11 +583,11 @@ namespace ComponentOwl.BetterThumbnailBrowser{
                     this.snapshot.TargetSize = this.ThumbnailSize;
                 }
 
-                this.loader.CanStop(this.snapshot);
+                this.loader.Start(this.snapshot);
             }
         }
 
-        void UpdateLoadingLocationToggleThreshold(Size sizeOld, Size sizeNew){
+        void RestartLoadingOnExpand(Size sizeOld, Size sizeNew){
             // Shrinking or equal sizes never trigger a reload; growing in either dimension can.
             if(sizeNew.Width <= sizeOld.Width && sizeNew.Height <= sizeOld.Height){
                 return;
@@ -630,28 +628,28 @@ namespace ComponentOwl.BetterThumbnailBrowser{
             }
 
             // A job that never ran reports no finish event.
-            if(eventArgs.Destination.Status == JobStatus.None){
+            if(eventArgs.Result.Status == JobStatus.None){
                 return;
             }
 
             LoadingFinishReason reason;
             Exception exception;
             
-            switch(eventArgs.Destination.Status){
+            switch(eventArgs.Result.Status){
             case JobStatus.Completed:
                 reason = LoadingFinishReason.Succeeded;
                 exception = null;
                 break;
             case JobStatus.Faulted:
                 reason = LoadingFinishReason.Failed;
-                exception = eventArgs.Destination.Exception;
+                exception = eventArgs.Result.Exception;
                 break;
             case JobStatus.Cancelled:
                 reason = LoadingFinishReason.Cancelled;
                 exception = null;
                 break;
             default:
-                throw new ApplicationException(string.Format(global::ComponentOwl.BetterThumbnailBrowser.Resources.BetterThumbnailBrowserException_UnsupportedTaskStatusFormat, eventArgs.Destination.Status));
+                throw new ApplicationException(string.Format(global::ComponentOwl.BetterThumbnailBrowser.Resources.BetterThumbnailBrowserException_UnsupportedTaskStatusFormat, eventArgs.Result.Status));
             }
 
             this.OnLoadingFinished(new LoadingFinishedEventArgs(((ThumbnailLoader)sender).CurrentItem, reason, exception));
@@ -665,7 +663,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
                 return;
             }
 
-            ItemPassInfo report = (ItemPassInfo)((LoadingSnapshot)eventArgs.Transfer).CurrentInfo;
+            ItemPassInfo report = (ItemPassInfo)((LoadingSnapshot)eventArgs.Context).CurrentInfo;
             this.OnItemLoaded(new ItemLoadedEventArgs(report.Item, report.PassIndex, report.PassCount, report.ItemOrder, report.ItemCount)); 
         }
 
@@ -685,14 +683,14 @@ namespace ComponentOwl.BetterThumbnailBrowser{
                 return;
             }
 
-            this.ZoomIn(e.Delta > 0);
+            this.Zoom(e.Delta > 0);
         }
 
         /// <summary>
         /// Squared Euclidean distance between two sizes; only the ordering matters, so no square
         /// root is taken. Example: 70x70 against 64x64 gives 36 + 36 = 72.
         /// </summary>
-        static int ThumbnailSizesComparer(Size a, Size b){
+        static int ThumbnailSizesDistance(Size a, Size b){
             return (a.Width - b.Width) * (a.Width - b.Width) + (a.Height - b.Height) * (a.Height - b.Height);
         }
         
@@ -1194,8 +1192,8 @@ namespace ComponentOwl.BetterThumbnailBrowser{
         /// Gets a value indicating whether the thumbnail item loading thread should run on background.
         /// </summary>
         [Description(@"Thumbnail item loading thread should run on background")]
-        [Category(LoadingCategoryName)]
-        [DefaultValue(true)]
+        [Category(LoadingCategory)]
+        [DefaultValue(ThumbnailLoader.DefaultIsBackground)]
         public bool LoadingThreadIsBackground{
             get{
                 return this.loader.IsBackground;
@@ -1210,7 +1208,7 @@ namespace ComponentOwl.BetterThumbnailBrowser{
         /// Gets a value indicating the thumbnail item loading thread priority.
         /// </summary>
         [Description(@"Thumbnail item loading thread priority")]
-        [Category(LoadingCategoryName)]
+        [Category(LoadingCategory)]
         public ThreadPriority LoadingThreadPriority{
             get{
                 return this.loader.WorkerPriority;
@@ -1225,8 +1223,8 @@ namespace ComponentOwl.BetterThumbnailBrowser{
         /// Delay (in milliseconds) between loaded thumbnail items get refreshed.
         /// </summary>
         [Description(@"Delay (in milliseconds) between loaded thumbnail items get refreshed.")]
-        [DefaultValue(250)]
-        [Category(LoadingCategoryName)]
+        [DefaultValue(ThumbnailLoader.DefaultIntervalMs)]
+        [Category(LoadingCategory)]
         public int RefreshDelay{
             get{
                 return this.loader.Interval;
@@ -1241,11 +1239,11 @@ namespace ComponentOwl.BetterThumbnailBrowser{
         /// BelowNormal is the priority treated as the default for designer serialization.
         /// </summary>
         void ResetLoadingThreadPriority(){
-            this.LoadingThreadPriority = ThreadPriority.BelowNormal;
+            this.LoadingThreadPriority = ThumbnailLoader.DefaultPriority;
         }
 
         bool ShouldSerializeLoadingThreadPriority(){
-            return this.LoadingThreadPriority != ThreadPriority.BelowNormal;
+            return this.LoadingThreadPriority != ThumbnailLoader.DefaultPriority;
         }
     }
 }

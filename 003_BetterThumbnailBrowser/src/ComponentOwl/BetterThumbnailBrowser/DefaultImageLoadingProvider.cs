@@ -60,16 +60,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// if further accesses to this object is needed by the image loader after the method completes.</param>
 		protected override void LoadItemAsync(BetterThumbnailBrowserItem item, Size targetImageSize, out Image image, out Size maximumImageSize, out ILoadingProviderData data)
 		{
-			string st;
+			string path;
 			lock (item.SyncRoot)
 			{
 				// Only the path is read under the item lock; the slow file work below runs without
 				// holding it.
-				st = item.Path;
+				path = item.Path;
 			}
 			// A missing path or missing file yields the "nothing loaded" result the base contract
 			// describes: null image, Size.Empty, null data.
-			if (string.IsNullOrEmpty(st) || !File.Exists(st))
+			if (string.IsNullOrEmpty(path) || !File.Exists(path))
 			{
 				image = null;
 				maximumImageSize = Size.Empty;
@@ -77,7 +77,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				return;
 			}
 
-			Stream fileStream = new FileStream(st, FileMode.Open, FileAccess.Read, FileShare.Read);
+			Stream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
 			try
 			{
 				// Validation is skipped so only the header is parsed here; the full decode is left
@@ -152,14 +152,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					var scaledSize = Painter.ToIsotropicSize(imageFile.Size, targetImageSize, false, false);
 					// The scaled size keeps the aspect ratio, e.g. 4000x3000 into 200x200 becomes
 					// 200x150.
-					var image2 = new Bitmap(scaledSize.Width, scaledSize.Height, PixelFormat.Format32bppArgb);
-					var graphics = Graphics.FromImage(image2);
+					var scaledImage = new Bitmap(scaledSize.Width, scaledSize.Height, PixelFormat.Format32bppArgb);
+					var graphics = Graphics.FromImage(scaledImage);
 					graphics.InterpolationMode = this.InterpolationMode;
 					// TileFlipXY mirrors the source at its edges, so interpolation does not blend
 					// transparent pixels into the border.
 					graphics.DrawImage(imageFile, new Rectangle(0, 0, scaledSize.Width, scaledSize.Height), 0, 0, imageFile.Width, imageFile.Height, GraphicsUnit.Pixel, imageAttributes);
 					graphics.Dispose();
-					image = image2;
+					image = scaledImage;
 				}
 				else
 				{

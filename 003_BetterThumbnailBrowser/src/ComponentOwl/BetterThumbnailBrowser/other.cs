@@ -19,7 +19,7 @@ using ComponentOwl.BetterThumbnailBrowser;
 
 #endregion
 
-#region iv
+#region ItemLoadedEventArgs
 
 namespace ComponentOwl.BetterThumbnailBrowser
 {
@@ -131,7 +131,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
   }
 }
 #endregion
-#region lanz
+#region LoadingFinishedEventArgs
 
 namespace ComponentOwl.BetterThumbnailBrowser
 {
@@ -199,7 +199,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
   }
 }
 #endregion
-#region tsc
+#region ThumbnailSizeChangedEventArgs
 
 namespace ComponentOwl.BetterThumbnailBrowser
 {
@@ -269,7 +269,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
   }
 }
 #endregion
-#region ic
+#region WorkerBase
 
 internal abstract class WorkerBase
 {
@@ -426,7 +426,7 @@ internal abstract class WorkerBase
     m_State = resultData;
   }
 
-  public JobResult CancelCheck(LoadContext context)
+  public JobResult Execute(LoadContext context)
   {
     // A running asynchronous job is cancelled first so that the stop events and State are not
     // reset underneath it.
@@ -436,8 +436,8 @@ internal abstract class WorkerBase
     m_IsSynchronous = true;
     m_StopEvent.Reset();
     m_StoppedEvent.Reset();
-    State.Transfer = context;
-    State.Destination = new JobResult(JobStatus.None);
+    State.Context = context;
+    State.Result = new JobResult(JobStatus.None);
     if (m_Started != null)
       m_Started(this, EventArgs.Empty);
 
@@ -445,10 +445,10 @@ internal abstract class WorkerBase
     // stop event, and the result is returned directly.
     Run();
 
-    return State.Destination;
+    return State.Result;
   }
 
-  public void CanStop(LoadContext context)
+  public void Start(LoadContext context)
   {
     if (m_Thread != null && m_Thread.IsAlive)
       Cancel();
@@ -456,8 +456,8 @@ internal abstract class WorkerBase
     m_IsSynchronous = false;
     m_StopEvent.Reset();
     m_StoppedEvent.Reset();
-    State.Destination = new JobResult(JobStatus.None);
-    State.Transfer = context;
+    State.Result = new JobResult(JobStatus.None);
+    State.Context = context;
     if (m_Started != null)
       m_Started(this, EventArgs.Empty);
 
@@ -540,7 +540,7 @@ internal abstract class WorkerBase
       CancelCheckHandler handler = m_CancelQuery;
       if (handler != null && handler())
       {
-        State.Destination = new JobResult(JobStatus.Cancelled, string.Empty);
+        State.Result = new JobResult(JobStatus.Cancelled, string.Empty);
         return true;
       }
 
@@ -551,7 +551,7 @@ internal abstract class WorkerBase
     // that the worker has reached a checkpoint.
     if (m_StopEvent.WaitOne(0, true))
     {
-      State.Destination = new JobResult(JobStatus.Cancelled, string.Empty);
+      State.Result = new JobResult(JobStatus.Cancelled, string.Empty);
       m_StoppedEvent.Set();
       return true;
     }
@@ -600,7 +600,7 @@ internal abstract class WorkerBase
 
   private void Finish(JobResult result)
   {
-    State.Destination = result;
+    State.Result = result;
     if (m_IsCancelling)
       return;
 
@@ -623,10 +623,10 @@ internal abstract class WorkerBase
         DoWork();
         // A status of None after DoWork means nothing set a result, which counts as completed; a
         // cancelled result set by CheckCancelled is kept.
-        if (State.Destination.Status == JobStatus.None)
-          State.Destination = new JobResult(JobStatus.Completed);
+        if (State.Result.Status == JobStatus.None)
+          State.Result = new JobResult(JobStatus.Completed);
 
-        result = State.Destination;
+        result = State.Result;
       }
       catch (Exception ex)
       {
@@ -653,7 +653,7 @@ internal abstract class WorkerBase
   protected abstract void DoWork();
 }
 #endregion
-#region fa
+#region ThumbnailLoader
 
 internal sealed class ThumbnailLoader : WorkerBase
 {
@@ -661,7 +661,7 @@ internal sealed class ThumbnailLoader : WorkerBase
   public const ThreadPriority DefaultPriority = ThreadPriority.BelowNormal;
   public const int DefaultIntervalMs = 250;
   private BetterThumbnailBrowserItem m_CurrentItem;
-  private int m_Interval = 250;
+  private int m_Interval = DefaultIntervalMs;
   private System.Threading.Timer m_Timer;
   private readonly object m_SyncRoot = new object();
   private bool m_StopRequested;
@@ -696,30 +696,16 @@ internal sealed class ThumbnailLoader : WorkerBase
   {
     get
     {
-      object syncRoot;
-      Monitor.Enter(syncRoot = m_SyncRoot);
-      bool stopRequested;
-      try
+      lock (m_SyncRoot)
       {
-        stopRequested = m_StopRequested;
+        return m_StopRequested;
       }
-      finally
-      {
-        Monitor.Exit(syncRoot);
-      }
-      return stopRequested;
     }
     set
     {
-      object syncRoot;
-      Monitor.Enter(syncRoot = m_SyncRoot);
-      try
+      lock (m_SyncRoot)
       {
         m_StopRequested = value;
-      }
-      finally
-      {
-        Monitor.Exit(syncRoot);
       }
     }
   }
@@ -728,8 +714,8 @@ internal sealed class ThumbnailLoader : WorkerBase
   {
     // Loader threads default to background with below-normal priority, so they do not keep the
     // process alive or compete with the UI thread.
-    IsBackground = true;
-    WorkerPriority = ThreadPriority.BelowNormal;
+    IsBackground = DefaultIsBackground;
+    WorkerPriority = DefaultPriority;
   }
 
   public void RequestStop()
@@ -740,13 +726,13 @@ internal sealed class ThumbnailLoader : WorkerBase
   protected override void DoWork()
   {
     if (State == null) throw new ArgumentNullException(Strings.a(31469));
-    if (State.Transfer == null) throw new ArgumentNullException(Strings.a(31483));
+    if (State.Context == null) throw new ArgumentNullException(Strings.a(31483));
 
     m_CurrentItem = null;
 
     // An interval of zero disables the timer; providers are then told to synchronize each item at
     // once, instead of having results stored and flushed in batches.
-    bool useTimer = !(Interval == 0);
+    bool useTimer = Interval != 0;
     if (useTimer)
       m_Timer = new System.Threading.Timer(LoadStoredItems, null, 0, Interval);
 
@@ -758,14 +744,14 @@ internal sealed class ThumbnailLoader : WorkerBase
       // which lets the item list, providers or size change without ending the job.
       StopRequested = false;
 
-      LoadingSnapshot snapshot = (LoadingSnapshot)State.Transfer;
+      LoadingSnapshot snapshot = (LoadingSnapshot)State.Context;
       ReadOnlyCollection<BetterThumbnailBrowserItem> items;
       ReadOnlyCollection<LoadingProvider> providers;
       Size targetSize;
 
       // Items, providers and size are read together under the snapshot lock so they come from one
       // consistent update.
-      lock (State.Transfer)
+      lock (State.Context)
       {
         items = snapshot.Items;
         providers = snapshot.Providers;
@@ -871,23 +857,17 @@ internal sealed class ThumbnailLoader : WorkerBase
 
   private void LoadStoredItems(object state)
   {
-    LoadContext context;
     // Held on the snapshot so the timer and the final flush never run providers at the same time
     // as the worker reads the snapshot.
-    Monitor.Enter(context = State.Transfer);
-    try
+    lock (State.Context)
     {
-      foreach (LoadingProvider provider in ((LoadingSnapshot)State.Transfer).Providers)
+      foreach (LoadingProvider provider in ((LoadingSnapshot)State.Context).Providers)
         provider.LoadItems();
-    }
-    finally
-    {
-      Monitor.Exit(context);
     }
   }
 }
 #endregion
-#region ig
+#region LoadingSnapshot
 
 internal sealed class LoadingSnapshot : LoadContext
 {
@@ -952,7 +932,7 @@ internal sealed class LoadingSnapshot : LoadContext
   }
 }
 #endregion
-#region jo
+#region ItemPassInfo
 
 internal struct ItemPassInfo
 {
@@ -1012,7 +992,7 @@ internal struct ItemPassInfo
   }
 }
 #endregion
-#region aan
+#region LoadingProvider
 
 namespace ComponentOwl.BetterThumbnailBrowser
 {
@@ -1076,7 +1056,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
   }
 }
 #endregion
-#region zd
+#region CustomLoadingProvider
 
 namespace ComponentOwl.BetterThumbnailBrowser
 {
@@ -1116,13 +1096,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
       {
         if (ThumbnailBrowser.InvokeRequired)
         {
-          LoadItemSyncHandler handler = new LoadItemSyncHandler(LoadItemSync);
-          object[] args = new object[2];
-          args[0] = item;
-          args[1] = data;
           // BeginInvoke does not wait, so the worker continues while the UI thread applies the
           // item.
-          ThumbnailBrowser.BeginInvoke(handler, args);
+          ThumbnailBrowser.BeginInvoke(new LoadItemSyncHandler(LoadItemSync), item, data);
         }
         else
         {
@@ -1208,7 +1184,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
   }
 }
 #endregion
-#region loader plumbing
+#region JobResult
 
 /// <summary>
 /// How a worker's job ended. None is the initial state, before anything has set a result.
@@ -1276,7 +1252,7 @@ internal sealed class JobResult
 }
 
 /// <summary>
-/// What a job works on; the worker hands it over in ProgressEventArgs.Transfer.
+/// What a job works on; the worker hands it over in ProgressEventArgs.Context.
 /// </summary>
 internal abstract class LoadContext
 {
