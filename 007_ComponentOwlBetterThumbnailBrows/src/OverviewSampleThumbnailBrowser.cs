@@ -27,8 +27,8 @@ namespace ComponentOwl.BetterThumbnailBrowser.Samples.VB
 		public OverviewSampleThumbnailBrowser()
 		{
 			this.itemDraw = null;
-			this.imageStars = System.Drawing.Image.FromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream("ComponentOwl.BetterThumbnailBrowser.Samples.VB.stars.png"));
-			this.imageStarsInactive = System.Drawing.Image.FromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream("ComponentOwl.BetterThumbnailBrowser.Samples.VB.stars-inactive.png"));
+			this.imageStars = System.Drawing.Image.FromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream(PathImageStars));
+			this.imageStarsInactive = System.Drawing.Image.FromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream(PathImageStarsInactive));
 		}
 
 		protected override void Dispose(bool disposing)
@@ -67,19 +67,19 @@ namespace ComponentOwl.BetterThumbnailBrowser.Samples.VB
 		protected override void OnDrawItem(BetterListViewDrawItemEventArgs eventArgs)
 		{
 			// Only items whose Tag is null get the image border and stars.
-			bool tag = eventArgs.Item.Tag == null;
-			eventArgs.DrawImageBorder = tag;
+			bool decorate = eventArgs.Item.Tag == null;
+			eventArgs.DrawImageBorder = decorate;
 			base.OnDrawItem(eventArgs);
-			if (tag)
+			if (decorate)
 			{
 				// Rating is a percentage; Rating/20 picks a 16-pixel row of the strip. Math.Round
 				// rounds halves to even, so 50 gives 2.5, then 2, then source y 32.
-				int num = checked((int)Math.Round((double)((double)((OverviewSampleThumbnailBrowserItem)eventArgs.Item).Rating / 20)));
+				int ratingRow = checked((int)Math.Round((double)((OverviewSampleThumbnailBrowserItem)eventArgs.Item).Rating / 20));
 				System.Drawing.Rectangle bounds = eventArgs.ItemBounds.SubItemBounds[0].BoundsImage;
 				// Stars are skipped when the image area is narrower than the strip.
 				if (bounds.Width >= this.imageStars.Width)
 				{
-					eventArgs.Graphics.DrawImage((object.ReferenceEquals(eventArgs.Item, this.itemDraw) ? this.imageStars : this.imageStarsInactive), checked(new System.Drawing.Rectangle(bounds.Left + 4, bounds.Top + 4, this.imageStars.Width, 16)), 0, checked(num * 16), this.imageStars.Width, 16, GraphicsUnit.Pixel);
+					eventArgs.Graphics.DrawImage((object.ReferenceEquals(eventArgs.Item, this.itemDraw) ? this.imageStars : this.imageStarsInactive), checked(new System.Drawing.Rectangle(bounds.Left + SpacingRating, bounds.Top + SpacingRating, this.imageStars.Width, SizeIconStar)), 0, checked(ratingRow * SizeIconStar), this.imageStars.Width, SizeIconStar, GraphicsUnit.Pixel);
 				}
 			}
 		}

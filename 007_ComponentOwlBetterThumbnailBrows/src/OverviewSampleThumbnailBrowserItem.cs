@@ -50,19 +50,13 @@ namespace ComponentOwl.BetterThumbnailBrowser.Samples.VB
 			this.m_customOrder = customOrder;
 			this.Tag = image;
 			this.Text = text;
-			BetterListViewSubItem[] betterListViewSubItem = new BetterListViewSubItem[] { new BetterListViewSubItem(), new BetterListViewSubItem() };
-			BetterListViewSubItem betterListViewSubItem1 = betterListViewSubItem[0];
-			IComparable key = rating;
-			betterListViewSubItem1.Key = key;
-			BetterListViewSubItem betterListViewSubItem2 = betterListViewSubItem[1];
-			key = date;
-			betterListViewSubItem2.Key = key;
-			base.SubItems.AddRange(betterListViewSubItem);
-			BetterListViewToolTipInfoCollection toolTips = base.ToolTips;
+			BetterListViewSubItem[] subItems = new BetterListViewSubItem[] { new BetterListViewSubItem(), new BetterListViewSubItem() };
+			subItems[0].Key = rating;
+			subItems[1].Key = date;
+			base.SubItems.AddRange(subItems);
 			// The tooltip is built once here, so later Rating or Date setters leave it stale. Time
 			// uses the invariant long-time pattern.
-			BetterListViewToolTipInfo betterListViewToolTipInfo = new BetterListViewToolTipInfo(BetterListViewToolTipLocation.Bottom, string.Format("Title:  {0}{1}Rating:  {2} %{1}Time:  {3}", new object[] { filename, Environment.NewLine, rating, date.ToString("T", CultureInfo.InvariantCulture) }));
-			toolTips.Add(betterListViewToolTipInfo);
+			base.ToolTips.Add(new BetterListViewToolTipInfo(BetterListViewToolTipLocation.Bottom, string.Format("Title:  {0}{1}Rating:  {2} %{1}Time:  {3}", filename, Environment.NewLine, rating, date.ToString("T", CultureInfo.InvariantCulture))));
 		}
 	}
 }
