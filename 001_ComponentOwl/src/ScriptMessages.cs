@@ -18,7 +18,7 @@ internal static class ScriptMessages {
             global::Guard.NotNull(value, Strings.a(39693));
         }
 
-        // Erstelle Output.
+        // Build the output.
         var res = new System.Text.StringBuilder();
         System.IO.StringWriter stringWriter = new Utf8StringWriter(res, System.Text.Encoding.UTF8);
         var xmlWriter = new System.Xml.XmlTextWriter(
@@ -43,12 +43,12 @@ internal static class ScriptMessages {
 
     public static void ParseResponse(string response, out int errorCode, out string errorMessage,
                           out Dictionary<string, string> values) {
-        // Hole die Antwortinformationen ab.
+        // Read the response.
         global::Guard.NotNullOrEmpty(response, Strings.a(39680));
         XmlNode xmlResponse;
         FindResponseNode(response, out errorCode, out errorMessage, out xmlResponse);
 
-        // Gib alle Informationen aus.
+        // Hand out the values.
         values = new Dictionary<string, string>(response.Length);
         foreach ( XmlNode curNode in xmlResponse.ChildNodes ) {
             values.Add(curNode.Name, curNode.InnerText);
@@ -56,14 +56,14 @@ internal static class ScriptMessages {
     }
 
     public static void FindResponseNode(string response, out int errorCode, out string errorMessage, out XmlNode responseNode) {
-        // Validiere.
+        // Validate.
         global::Guard.NotNullOrEmpty(response, Strings.a(39680));
 
-        // Hole die Antwortinformationen ab.
+        // Read the response.
         XmlDocument xResponse;
         LoadResponseDocument(response, out errorCode, out errorMessage, out xResponse);
 
-        // Gib alle Informationen aus.
+        // Hand out the response node.
         responseNode = xResponse.SelectSingleNode(
             String.Format(
                 Strings.a(39732),
@@ -73,10 +73,10 @@ internal static class ScriptMessages {
     }
 
     public static void LoadResponseDocument(string response, out int errorCode, out string errorMessage, out XmlDocument document) {
-        // Validiere.
+        // Validate.
         global::Guard.NotNullOrEmpty(response, Strings.a(39680));
 
-        // Hole die Antwortinformationen ab.
+        // Read the response.
         document = new XmlDocument();
         document.XmlResolver = null;
         try {

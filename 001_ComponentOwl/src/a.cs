@@ -1,7 +1,7 @@
 using System;
 
 internal sealed class License {
-    #region Constants (Hằng số)
+    #region Constants
     public const int EditionNone = 0;
     public const int EditionTrial = 1;
     public const int EditionFree = 2;
@@ -37,9 +37,9 @@ internal sealed class License {
     ///   That is the maximum length of a product code.
     /// </summary>
     private const int MaxValueLength = 45;
-    #endregion // Constants (Hằng số)
+    #endregion // Constants
 
-    #region Fields (Các biến thành viên riêng)
+    #region Fields
     private readonly string serialNumber;
     private readonly string productCode;
     private readonly int editionCode;
@@ -49,7 +49,7 @@ internal sealed class License {
     private readonly string ownerName;
     private readonly string activationKey;
     private readonly string email;
-    #endregion // Fields (Các biến thành viên riêng)
+    #endregion // Fields
 
     /// <summary>
     ///   Gets the serial number.
@@ -174,7 +174,7 @@ internal sealed class License {
     public static License Load(string path) {
         global::Guard.IsReadablePath(path, Strings.a(34257));
 
-        // Datei einlesen
+        // Read the file.
         byte[] bytes;
         try {
             bytes = System.IO.File.ReadAllBytes(path);
@@ -190,7 +190,7 @@ internal sealed class License {
             throw new ComponentOwl.Core.Services.Activation.ActivationException(Strings.a(40404), ex);
         }
 
-        // Datei entschlüsseln.
+        // Decrypt the file.
         byte[] decryptedBytes;
         try {
             using (System.Security.Cryptography.SymmetricAlgorithm symmetricAlgorithm = CreateAlgorithm()) {
@@ -204,7 +204,7 @@ internal sealed class License {
         }
 
 
-        // Lizenz einlesen.
+        // Parse the licence.
         var xmlDocument = new System.Xml.XmlDocument();
         xmlDocument.XmlResolver = null;
         try {
@@ -213,7 +213,7 @@ internal sealed class License {
             throw new ComponentOwl.Core.Services.Activation.ActivationException(Strings.a(40404), ex);
         }
 
-        // Prüfen, ob alle notwendigen Elemente vorhanden sind.
+        // Check that every required element is present.
         System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode(Strings.a(40444));
         if (xmlNode == null) {
             throw new ComponentOwl.Core.Services.Activation.ActivationException(Strings.a(40436));
@@ -233,7 +233,7 @@ internal sealed class License {
             throw new ComponentOwl.Core.Services.Activation.ActivationException(Strings.a(40372));
         }
 
-        // Löse die jeweiligen Zahlenfelder auf.
+        // Parse the numeric fields.
         try {
             return new License(nSerialNumber.InnerText, nProduct.InnerText,
                                int.Parse(
@@ -438,7 +438,7 @@ internal sealed class License {
         // Validate.
         global::Guard.IsWritablePath(path, Strings.a(34257));
 
-        // Lizenz auflösen.
+        // Write the licence as XML.
         System.Text.StringBuilder xml = new System.Text.StringBuilder();
         using (System.IO.TextWriter textWriter = new System.IO.StringWriter(xml)) {
             using (var xmlWriter = new System.Xml.XmlTextWriter(textWriter)) {
@@ -459,7 +459,7 @@ internal sealed class License {
             }
         }
 
-        // Datei verschlüsseln.
+        // Encrypt the file.
         var bytes = System.Text.Encoding.UTF8.GetBytes(xml.ToString());
         byte[] encryptedBytes;
         using (System.Security.Cryptography.SymmetricAlgorithm symmetricAlgorithm = CreateAlgorithm()) {
@@ -469,7 +469,7 @@ internal sealed class License {
             symmetricAlgorithm.Clear();
         }
 
-        // Datei schreiben.
+        // Write the file.
         try {
             if (System.IO.File.Exists(path)) {
                 System.IO.File.Delete(path);
@@ -553,7 +553,7 @@ internal sealed class BugReport {
         }
         global::Guard.NotNull(message, Strings.a(39624));
 
-        // Prüfen wie der Bugreport genau lauten soll.
+        // Work out the bug report's title and body.
         string bugTitle;
         string bugBody;
         if (exception != null) {
