@@ -2,7 +2,7 @@
 # bash run.sh test            install what is missing, restore, build, run every test
 # bash run.sh activator       start the activation dialog with the licence-server stand-in
 # bash run.sh example DIR     start the example program on a folder of images
-# bash run.sh sample DIR      start the overview sample (part 007) on a folder of images
+# bash run.sh sample DIR      start the overview sample on a folder of images
 set -euo pipefail
 cd "$(dirname "$0")"
 missing=()
@@ -36,6 +36,6 @@ case "${1:-test}" in
     build Example/Example.csproj
     mono "$(out Example/Example.csproj Example.exe)" "${2:-.}";;
   sample)
-    build 007_ComponentOwlBetterThumbnailBrows/Sample.csproj
-    mono "$(out 007_ComponentOwlBetterThumbnailBrows/Sample.csproj OverviewSample.exe)" "${2:-.}";;
+    build Sample/Sample.csproj
+    mono "$(out Sample/Sample.csproj OverviewSample.exe)" "${2:-.}";;
 esac
