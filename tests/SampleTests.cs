@@ -74,8 +74,11 @@ public class SampleTests : IDisposable
                                          .First(p => ReferenceEquals(browser.HitTest(p).ItemDisplay, browser.Items[0]));
                 Ui.Call(browser, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, inside.X, inside.Y, 0));
                 Assert.Same(browser.Items[0], Field<BetterListViewItem>(browser, typeof(OverviewSampleThumbnailBrowser), "itemDraw"));
-                Assert.Equal(((OverviewSampleThumbnailBrowserItem)browser.Items[0]).ToolTips[0].Text,
-                             Field<ToolTip>(browser, typeof(BetterListView), "toolTip").GetToolTip(browser));
+                Ui.Call(browser, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, inside.X + 3, inside.Y, 0));
+                Ui.Pump(100);
+                var tip = Field<Control>(Field<ToolTip>(browser, typeof(BetterListView), "toolTip"), typeof(ToolTip), "tooltip_window");
+                Assert.True(tip.Visible);
+                Assert.Equal(((OverviewSampleThumbnailBrowserItem)browser.Items[0]).ToolTips[0].Text, tip.Text);
 
                 var bounds = new BetterListViewItemBounds(new Rectangle(0, 0, 200, 200), new BetterListViewSubItemBounds(new Rectangle(10, 10, 128, 128), new Rectangle(0, 150, 200, 20)));
                 drawn = new BetterListViewDrawItemEventArgs(graphics, item, bounds, false);

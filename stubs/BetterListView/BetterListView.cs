@@ -256,16 +256,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
             toolTipItem = item;
             if (item == null || item.ToolTips.Count == 0)
             {
-                toolTip.SetToolTip(this, null);
+                toolTip.Hide(this);
                 return;
             }
             BetterListViewToolTipInfo info = item.ToolTips[0];
-            toolTip.SetToolTip(this, info.Text);
             if (info.Location == BetterListViewToolTipLocation.Bottom)
             {
                 Rectangle bounds = itemBounds[item].BoundsItem;
                 toolTip.Show(info.Text, this, bounds.Left, bounds.Bottom);
             }
+            else
+                toolTip.Show(info.Text, this, e.X, e.Y + Cursor.Size.Height);
         }
 
         protected override void OnMouseLeave(EventArgs e)
